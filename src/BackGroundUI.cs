@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows a badge with the number of request and received entries.
+/// </summary>
+public class BackGroundUI : MonoBehaviour {
+	
+	public DotInfoCount mailInfoCount;
+	
+	// Use this for initialization
+	void Start () {
+		// Start only shows the badge. Hiding it at zero is left to InitMailInfoCount or CloseUI.
+		int medalReqListCount = ConnectionInfo.GetInstance().userInfo.medalReqList.Count;
+        medalReqListCount += ConnectionInfo.GetInstance().userInfo.medalReceiveList.Count;
+        if (medalReqListCount > 0) {
+            NGUITools.SetActive(mailInfoCount.gameObject, true);
+            mailInfoCount.InitInfoCount(medalReqListCount);
+        }
+	}
+	
+	public void CloseUI () {
+		NGUITools.SetActive(mailInfoCount.gameObject, false);
+	}
+	
+	public void  InitMailInfoCount() {
+		int medalReqListCount = ConnectionInfo.GetInstance().userInfo.medalReqList.Count;
+        medalReqListCount += ConnectionInfo.GetInstance().userInfo.medalReceiveList.Count;
+        if (medalReqListCount > 0) {
+            NGUITools.SetActive(mailInfoCount.gameObject, true);
+            mailInfoCount.InitInfoCount(medalReqListCount);
+        }
+        else {
+			NGUITools.SetActive(mailInfoCount.gameObject, false);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ResultSprite : MonoBehaviour 
+{
+	void Start()
+	{
+
+	}
+
+	void OnResultDown()
+	{
+
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class SampleInfo : MonoBehaviour {
+
+	/// <summary>
+	/// Drawn with immediate-mode GUI, so this runs on every GUI event, not once per frame.
+	/// </summary>
+	void OnGUI(){		
+		GUILayout.Label("iTween can spin, shake, punch, move, handle audio, fade color and transparency \nand much more with each task needing only one line of code.");
+		GUILayout.BeginHorizontal();
+			GUILayout.Label("iTween works with C#, JavaScript and Boo. For full documentation and examples visit:");
+			// The button returns true only on the click event, and only then is the page opened.
+			if(GUILayout.Button("http://itween.pixelplacement.com"))Application.OpenURL("http://itween.pixelplacement.com");
+		GUILayout.EndHorizontal();
+	}
+	
+}

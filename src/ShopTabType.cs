@@ -1,0 +1,7 @@
+// ShopView under Tab
+public enum ShopTabType
+{
+	Gem = 0,
+	Medal,
+	Theme,
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SuccessPanel : MonoBehaviour 
+{
+	public UILabel successDescLabel;
+	
+	public void Init( string desc )
+	{
+		successDescLabel.text = desc;
+	}
+}
