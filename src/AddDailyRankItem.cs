@@ -1,5 +1,4 @@
 using UnityEngine;
-using KakaoJsonData;
 using System.Collections.Generic;
 using System;
 using System.Text;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using KakaoJsonData;
 using System.Collections.Generic;
 using System;
 

@@ -1,13 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using Replay;
 using JsonFx.Json;
 
 using System.Collections.Generic;
 
-public delegate void CardLBtnDownEventHandler(object sender);
-public delegate void CardDragEventHandler(object sender, DeckModel oldDeck, DeckModel newDeck);
 public delegate void CardMoveEventHandler(object sender);
 
 [RequireComponent(typeof(MeshRenderer))]
@@ -68,7 +65,7 @@ public class CardModel : MonoBehaviour
 
         public float delayTime;
 		
-        public void Init(Vector3 destPos, float duration, float delay, SoundType type)
+        public void Init(Vector3 destPos, float duration = 0.2f, float delay = 0f, SoundType type = SoundType.SoundCount)
         {
             destMovePos = destPos;
             durationTime = duration;
@@ -77,7 +74,7 @@ public class CardModel : MonoBehaviour
             soundType = type;
         }
 
-        public void InitYAngle(float destAngle, float lerp)
+        public void InitYAngle(float destAngle, float lerp = 0.05f)
         {
             destYAngle = destAngle;
             angleLerpTime = lerp;
@@ -762,9 +759,9 @@ public class CardModel : MonoBehaviour
 
         if (Card.Deck.StackType == DeckStackType.ST_SUIT)
         {
-            // This assumes the suit effects are laid out in suit order from Spade_Effect, and that
+            // This assumes the suit effects are laid out in suit order from SpadeStack_Effect, and that
             // CardSuit starts at 1 with Spades.
-            EffectManager.GetInstance().PlayEffect((EffectType)((int)EffectType.Spade_Effect + ((int)Card.Suit - 1)), MyTransform.position);
+            EffectManager.GetInstance().PlayEffect((EffectType)((int)EffectType.SpadeStack_Effect + ((int)Card.Suit - 1)), MyTransform.position);
         }
         else
         {
@@ -774,7 +771,7 @@ public class CardModel : MonoBehaviour
             if (cardIndex != 0)
             {
                 if (Card.Suit == Card.Deck.Cards[cardIndex - 1].Suit)
-                    EffectManager.GetInstance().PlayEffect((EffectType)((int)EffectType.Spade_Effect + ((int)Card.Suit - 1)), MyTransform.position);
+                    EffectManager.GetInstance().PlayEffect((EffectType)((int)EffectType.SpadeStack_Effect + ((int)Card.Suit - 1)), MyTransform.position);
                 else if (Card.Color == CardColor.Red)
                     EffectManager.GetInstance().PlayEffect(EffectType.RedCardStack_Effect, MyTransform.position);
                 else

@@ -47,6 +47,28 @@ public enum CardSuit
 	SuitCount,
 }
 
+/// <summary>
+/// Ace is 1 and King 13, so a rank cast to int is the card's number. The Joker (14) comes after
+/// every rank.
+/// </summary>
+public enum CardRank
+{
+	Ace = 1,
+	Deuce,
+	Three,
+	Four,
+	Five,
+	Six,
+	Seven,
+	Eight,
+	Nine,
+	Ten,
+	Jack,
+	Queen,
+	King,
+	Joker,
+}
+
 public enum CardColor
 {
 	Black,
@@ -111,6 +133,15 @@ public enum EffectType
 	JokerCard_Drop_Effect,
 
 	/// <summary>
+	/// The landing blings, one a suit in CardSuit order from Spades, then the Joker's.
+	/// </summary>
+	Bling_Heart2,
+	Bling_Heart3,
+	Bling_Heart4,
+	Bling_Heart5,
+	Bling_Heart6,
+
+	/// <summary>
 	/// Adding an effect anywhere before this shifts every later value.
 	/// </summary>
 	EffectCount,
@@ -119,9 +150,14 @@ public enum EffectType
 public enum DeckStackType
 {
 	ST_GENERAL,    // 테이블 해당 되지 않는 곳
+	ST_NONE = ST_GENERAL,
 	ST_COLOR,     
 	ST_SUIT,    
 }
 
+/// <summary>
+/// Raised when a card model is dropped. The arguments are the dragged card and the deck models it
+/// left and landed on.
+/// </summary>
 public delegate void CardDragEventHandler(CardModel cardShape, DeckModel oldDeckShape, DeckModel newDeckShape);
 public delegate void CardLBtnDownEventHandler(CardModel cardShape);

@@ -6,7 +6,7 @@ using JsonFx.Json;
 
 public class ConnectionInfo : MonoBehaviour 
 {
-	const string REST_ADDRESS = "https://ss.example:8443/";
+	static readonly string REST_ADDRESS = Environment.GetEnvironmentVariable("SS_SERVER_URL") ?? "https://ss.example:8443/";
 
 	static ConnectionInfo _instance;
 	ResponseType responseType;

@@ -32,6 +32,16 @@ public class ReplayMode : MonoBehaviour
 
     private SecureValue MatchJewelCount = new SecureValue();
 
+    /// <summary>
+    /// The slots of ReplayDataInfo.replayData, in the order they are saved and uploaded.
+    /// </summary>
+    public enum ReplayDataType
+    {
+        DealerCardList = 0,
+        MoveIndex,
+        ArrivalDeckIndex,
+    }
+
     #region Dealer
     public List<int> dealerCardList = new List<int>();
     public List<int> moveIndex = new List<int>();

@@ -395,7 +395,7 @@ public class DeckModel : MonoBehaviour
                 {
                     if (i != MissionManager.Instance.GetInitCardCount() - 1)
                     {
-                        SoundManager.Instance.PlayAudioClipByQueue(i % 2 == 0 ? SoundType.Build_Pattern_1 : SoundType.Build_Pattern_2);
+                        SoundManager.Instance.PlayAudioClipByQueue(i % 2 == 0 ? SoundType.Build_Pattern_01 : SoundType.Build_Pattern_02);
                     }
                     else
                     {

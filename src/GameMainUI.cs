@@ -186,7 +186,7 @@ public class GameMainUI : MonoBehaviour
 	public void JokerCardUseConfirmBtnClick()
 	{
 		// Costs one gold medal; the response is polled in the coroutine below.
-		if(MedalManager.GetInstance().Medal[(int)MedalType.MedalType_Gold] > 0)
+		if(MedalManager.GetInstance().Medal[(int)MedalType.Gold] > 0)
 		{
 			RankManager.GetInstance().RequestMedalSubtraction(0, 0, 0, 1);
 			StartCoroutine(JokerCardUseGoldMedalSubtraction());

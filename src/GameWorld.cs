@@ -6,20 +6,6 @@ using System.Text;
 using Vectrosity;
 
 /// <summary>
-/// Raised when a card model is dropped. The arguments are the dragged card and the deck models it
-/// left and landed on.
-/// </summary>
-public delegate void CardDragEventHandler(CardModel cardShape, DeckModel oldDeckShape, DeckModel newDeckShape);
-public delegate void CardLBtnDownEventHandler(CardModel cardShape);
-public enum GameState{
-    Ready,
-    DealerInit,
-    DealerCardSpread,
-    DealerSetEnd,
-    Start
-}
-
-/// <summary>
 /// Owns the seven row decks, the dealer (stock), the joker deck and the four stack decks. It drives
 /// dealing, drag validation, completion of runs, undo, replay playback, hints, combo gauge and the
 /// chance card. The card and deck models are looked up from their Card and Deck through linear

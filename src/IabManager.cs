@@ -10,7 +10,7 @@ using JsonFx.Json;
 public class IabManager : MonoBehaviour
 {
 	private static IabManager _instance;
-	RestClient client = new RestClient("https://ss.server.example:8443/");
+	RestClient client = new RestClient(Environment.GetEnvironmentVariable("SS_SERVER_URL") ?? "https://ss.server.example:8443/");
 	
 	private ResponseType responseType;
 

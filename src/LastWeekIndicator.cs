@@ -45,7 +45,7 @@ public class LastWeekIndicator : MonoBehaviour
 	
 		// Any type other than Yesterday is treated as weekly, so the parent must carry the
 		// matching grid component or the lookup yields null.
-		if (this.type == IndicatorType.Yesterday)
+		if (this.type == IndicatorType.Daily)
 		{
 			AddDailyRankItem dailyRankItemGridScript = this.transform.parent.GetComponent(typeof(AddDailyRankItem)) as AddDailyRankItem;
 			dailyRankItemGridScript.SetItemPosition();

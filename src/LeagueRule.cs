@@ -1,5 +1,4 @@
 using UnityEngine;
-using KakaoJsonData;
 using System.Text;
 
 /// <summary>

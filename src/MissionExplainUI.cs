@@ -23,6 +23,9 @@ public class MissionExplainUI : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
+		// The mission game plays the mission that PlayerPrefs "PlayMission" names (1 is the first).
+		MissionManager.Instance.Mission = MissionManager.Instance.MissionList[PlayerPrefs.GetInt("PlayMission") - 1];
+		
 		InitTitle( MissionManager.Instance.GetMissionTitleText() );
 		
 		InitStarSprite();

@@ -47,7 +47,7 @@ public class RankManager : MonoBehaviour
 	internal RankComparer rankComparer = new RankComparer();
 	internal FriendRankComparer friendRankComparer = new FriendRankComparer();
 	
-	RestClient client = new RestClient("https://ss.game-server.example:8443/");
+	RestClient client = new RestClient(Environment.GetEnvironmentVariable("SS_SERVER_URL") ?? "https://ss.game-server.example:8443/");
 
     /// <summary>
     /// Path segment for each mode, indexed by (int)rankType in request URLs. The order must match

@@ -136,6 +136,42 @@ public enum SoundType
 	LoginRewardPopup,
 	MedalSub,
 	MedalAdd,
+
+	FoundationMove_toTable_1,
+	FoundationMove_toTable_2,
+	FoundationMove_toTable_3,
+
+	/// <summary>
+	/// One sound a stack deck, in stack order.
+	/// </summary>
+	Club,
+	Club2,
+	Club3,
+	Club4,
+
+	Yeah01_Interjection,
+	Yeah02_Interjection,
+
+	Jingle_00,
+	Jingle_01,
+	Jingle_02,
+	Jingle_03,
+	Jingle_04,
+
+	LevelUpA_00,
+	LevelUpB_00,
+
+	HighScore_00,
+	HighScore_01,
+	HighScore_02,
+
+	RankEntry_00,
+	RankEntry_01,
+	RankEntry_02,
+	RankEntry_03,
+
+	BGM_GamePlay01,
+	BGM_GamePlay02,
 	
 	/// <summary>
 	/// Must stay last so it equals the number of sounds.

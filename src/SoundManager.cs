@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class SoundManager : MonoBehaviour 
 {
-    public AudioClip[] audioClip = new AudioClip[91];
+    public AudioClip[] audioClip = new AudioClip[(int)SoundType.SoundCount];
     public AudioClip[] musicClip = new AudioClip[4];
     /// <summary>
     /// MusicCount means no music is playing. StopMusic resets to it so the next PlayMusic starts
