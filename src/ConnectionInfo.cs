@@ -249,7 +249,7 @@ public class ConnectionInfo : MonoBehaviour
 			{
 				userInfo.secure_key = obj.secure_key;
 				
-				MedalManager.GetInstance().InitMedalWithJewel(int.Parse(obj.gold), int.Parse(obj.silver), int.Parse(obj.bronze), MedalManager.GetInstance().Medal[(int)MedalType.Jewel], int.Parse(obj.jewel));
+				MedalManager.GetInstance().InitMedalWithJewel(int.Parse(obj.gold), int.Parse(obj.silver), int.Parse(obj.bronze), MedalManager.GetInstance().Medal[(int)MedalType.Coin], int.Parse(obj.jewel));
 				MedalManager.GetInstance().Medal[(int)MedalType.Ticket]	= int.Parse(obj.ticket);
 
 				ParseConnectionReward(obj.event_reward);
@@ -312,7 +312,7 @@ public class ConnectionInfo : MonoBehaviour
 			{
 				userInfo.secure_key = obj.secure_key;
 
-				MedalManager.GetInstance().InitMedal(int.Parse(obj.gold), int.Parse(obj.silver), int.Parse(obj.bronze), MedalManager.GetInstance().Medal[(int)MedalType.Jewel]);
+				MedalManager.GetInstance().InitMedal(int.Parse(obj.gold), int.Parse(obj.silver), int.Parse(obj.bronze), MedalManager.GetInstance().Medal[(int)MedalType.Coin]);
 				MedalManager.GetInstance().Medal[(int)MedalType.Ticket]	= int.Parse(obj.ticket);
 
 				ParseConnectionReward(obj.event_reward);
@@ -354,7 +354,7 @@ public class ConnectionInfo : MonoBehaviour
 			if(obj.result == "SUCCESS")
 			{
 				userInfo.secure_key = obj.secure_key;
-				MedalManager.GetInstance().InitMedalWithJewel(int.Parse(obj.gold), int.Parse(obj.silver), int.Parse(obj.bronze), MedalManager.GetInstance().Medal[(int)MedalType.Jewel], int.Parse(obj.jewel));
+				MedalManager.GetInstance().InitMedalWithJewel(int.Parse(obj.gold), int.Parse(obj.silver), int.Parse(obj.bronze), MedalManager.GetInstance().Medal[(int)MedalType.Coin], int.Parse(obj.jewel));
 				responseType  = ResponseType.RT_SUCCESS;
 			}
 			else

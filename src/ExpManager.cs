@@ -177,7 +177,7 @@ public class ExpManager : MonoBehaviour
 	
 	public int GetGoalExpByLevel(int level)
 	{
-		if( (level <= MinLevel) || (level >= MaxLevel) )
+		if( (level < MinLevel) || (level >= MaxLevel) )
 			return 0;
 		
 		return exp[level -1];

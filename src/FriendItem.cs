@@ -21,7 +21,7 @@ public class FriendItem : MonoBehaviour
 		friendUID = userInfo.user_id;
 		userNameLabel.text = userInfo.nickname;
 	
-		if(userInfo.isMessageBlocked)
+		if(userInfo.isKakaoMessageBlocked)
 		{
 			// Friends who block messages get no invite button.
 			NGUITools.SetActive(inviteBtn.gameObject, false);

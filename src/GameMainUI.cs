@@ -188,7 +188,7 @@ public class GameMainUI : MonoBehaviour
 		// Costs one gold medal; the response is polled in the coroutine below.
 		if(MedalManager.GetInstance().Medal[(int)MedalType.Gold] > 0)
 		{
-			RankManager.GetInstance().RequestMedalSubtraction(0, 0, 0, 1);
+			RankManager.GetInstance().RequestMedalSubtraction(1, 0, 0, 0);
 			StartCoroutine(JokerCardUseGoldMedalSubtraction());
 		}
 		else

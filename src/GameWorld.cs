@@ -265,6 +265,7 @@ public class GameWorld : MonoBehaviour {
             // compares against cards dealt in this pass.
             rowDeckTopCardNumber.Clear();
             float delayTime = 0f;
+            int dealtCount = 0;
             for(int i = 0; i < 7; i++) {
 
                 if(rowDecks[i].TopCard != null)
@@ -273,6 +274,7 @@ public class GameWorld : MonoBehaviour {
                 // may be moved to the tail.
                 CheckEasyModeSpread();
                 Dealer.Deck.DrawSpread(rowDecks[i], delayTime);
+                dealtCount++;
                 // Each column's card starts 0.05 s after the previous one, giving a staggered
                 // deal.
                 delayTime += 0.05f;
@@ -296,14 +298,9 @@ public class GameWorld : MonoBehaviour {
             if(Dealer.Deck.TopCard != null)
                 Dealer.Deck.TopCard.Enabled = true;
             CalculateDragableCards();
-            if(Dealer.Deck.Cards.Count == 0){
-                // The undo records how many columns received a card. Seven means a full deal.
-                // Three is recorded whenever the stock became empty, and UndoDealerClick returns
-                // cards from that many columns.
-                undoMgr.AddUndoDealerClick(3);
-            }else{
-                undoMgr.AddUndoDealerClick(7);
-            }
+            // The undo records how many columns received a card, and UndoDealerClick returns
+            // cards from that many columns.
+            undoMgr.AddUndoDealerClick(dealtCount);
             // The counter animates from the count the UI currently shows down to the real stock
             // size.
             uiManager.PlayDealerCardCount(uiManager.GetDealarCardCount(), Dealer.Deck.Cards.Count, 0.2f);
@@ -713,6 +710,7 @@ public class GameWorld : MonoBehaviour {
 	/// </summary>
 	public void NextMissionGame(){
         Score.self.InitScore();
+        undoMgr.ResetUndoList();
         timeUI.MissionTimeReset();
         StopComboGauge();
 
@@ -731,6 +729,7 @@ public class GameWorld : MonoBehaviour {
     /// </summary>
     public void NewGame(){
         Score.self.InitScore();
+        undoMgr.ResetUndoList();
         timeUI.GameTimeReset();
         StopComboGauge();
         ResetChanceCard();
@@ -746,6 +745,7 @@ public class GameWorld : MonoBehaviour {
     
 	public void RetryGame(){
         Score.self.InitScore();
+        undoMgr.ResetUndoList();
         timeUI.GameTimeReset();
         StopComboGauge();
         ResetChanceCard();
@@ -2010,7 +2010,7 @@ public class GameWorld : MonoBehaviour {
                         cardModel.Card.Visible = true;
                         cardModel.Card.Enabled = true;
                         cardModel.Card.IsDragable = true;
-                        Score.self.PlayScore(true, 300, 1, cardModel.transform.position);
+                        Score.self.PlayScore(true, 300, 1, NGUITools.FindCameraForLayer(cardModel.gameObject.layer).WorldToViewportPoint(cardModel.MyTransform.position));
                         EffectManager.GetInstance().PlayEffect(EffectType.CardOpen_Effect, cardModel.MyTransform.position);
                         waitTime = 0.5f;
                     }

@@ -194,7 +194,7 @@ public class MedalManager : MonoBehaviour
 			coinCount += jewelMultiPoint;
 			if(isRemainTime == false)
 			{
-				if(Medal[3] < 5)
+				if(Medal[3] < MedalSlotCount)
 				{
 					InitMedalRemainTime(StaticRemainTime);
 				}

@@ -908,12 +908,11 @@ public class ResultUI : MonoBehaviour
                 NGUITools.SetActive(rewardPanel.gameObject, true);
             }
 
-            // The loop runs until the reward queue is empty. OpenLeagueReward removes one reward
-            // when it shows it, and the line below removes another, so each pass removes two.
+            // The loop runs until the reward queue is empty. OpenLeagueReward removes each reward
+            // when it shows it.
             while (ConnectionInfo.GetInstance().GetConnectionRewardCount() > 0)
             {
                 yield return StartCoroutine(OpenLeagueReward());
-                ConnectionInfo.GetInstance().RemoveConnectionReward();
             }
         }
         else if (RankManager.GetInstance().GetResponseType() == ResponseType.RT_ERROR)

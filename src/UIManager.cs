@@ -76,8 +76,8 @@ public class UIManager : MonoBehaviour
 	{
 		if(this.gameWorld.OnHintBtnClick())
 		{
-			this.mainUI.GiveMedalStarSprite();
 			gameWorld.SubtractionHintPoint();
+			this.mainUI.GiveMedalStarSprite();
 		}
 	}
 	

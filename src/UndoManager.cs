@@ -109,8 +109,8 @@ public class UndoManager : MonoBehaviour
 		}
 		else if(undo.type == UndoType.CardBuild)
 		{
-			gameWorld.UndoCardBuild( undo.cardIndex, undo.firstDeckIndex, undo.secondDeckIndex, undoBuildScore[0] );
-			undoBuildScore.Remove(undoBuildScore[0]);
+			gameWorld.UndoCardBuild( undo.cardIndex, undo.firstDeckIndex, undo.secondDeckIndex, undoBuildScore[undoBuildScore.Count - 1] );
+			undoBuildScore.RemoveAt(undoBuildScore.Count - 1);
 		}
 		
 		undoList.RemoveAt(undoList.Count-1);
