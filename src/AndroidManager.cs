@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Bridge to the Android side: calls a Java method by name on the Unity activity, whose plug-ins
-/// (Kakao sign-in, billing) answer and call back by name. A persistent singleton; GetInstance makes
-/// one when no scene holds it, because every game calls it from GameMainUI.Awake.
+/// (Kakao sign-in, billing) answer and call back by name. A persistent singleton.
 /// </summary>
 public class AndroidManager : MonoBehaviour
 {
@@ -11,13 +10,6 @@ public class AndroidManager : MonoBehaviour
 
     public static AndroidManager GetInstance()
     {
-        if (_instance == null)
-        {
-            GameObject obj = new GameObject("AndroidManager");
-            _instance = obj.AddComponent<AndroidManager>();
-            DontDestroyOnLoad(obj);
-        }
-
         return _instance;
     }
 
@@ -28,7 +20,7 @@ public class AndroidManager : MonoBehaviour
             _instance = this;
             DontDestroyOnLoad(gameObject);
         }
-        else if (_instance != this)
+        else
         {
             Destroy(this);
             Destroy(gameObject);

@@ -3,7 +3,6 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-[Collection("UnityHost")]
 public class MissionJoinTests
 {
     private static T Make<T>(string name) where T : Component

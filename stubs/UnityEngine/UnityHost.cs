@@ -416,7 +416,7 @@ namespace UnityEngine
             }
             foreach (GameObject go in objects.ToArray())
             {
-                if (go.transform.parent == null && !go.persistent)
+                if (go.transform.parent == null && !go.persistent && !go.prefab)
                 {
                     DestroyNow(go);
                 }
