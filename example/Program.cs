@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -18,10 +19,15 @@ public static class Example
     /// </summary>
     public const float SettleSeconds = 0.9f;
 
-    private const string Usage = "usage: game highscore|timeattack [gold|silver|bronze|coin] | game mission [level]";
+    private const string Usage = "usage: intro [user-id [device-state-file]] | game highscore|timeattack [gold|silver|bronze|coin] | game mission [level]";
 
     private static readonly FieldInfo arrowLineField = typeof(GameWorld).GetField("arrowLine", BindingFlags.NonPublic | BindingFlags.Instance);
     private static int errorsShown;
+
+    /// <summary>
+    /// Started at the intro: commands let the frames run on while requests are out.
+    /// </summary>
+    private static bool online;
 
     public static void Main(string[] args)
     {
@@ -52,7 +58,8 @@ public static class Example
     /// Starts the player: "game MODE" loads the game scene with GameMgr holding that mode, as
     /// pressing Play on the game scene in the editor does. A medal (the lobby's choice, which sets
     /// the stars) may follow HighScore and TimeAttack; a mission level (PlayerPrefs PlayMission)
-    /// may follow Mission. The opening deal is run to its end.
+    /// may follow Mission. The opening deal is run to its end. "intro [user-id [device-state-file]]"
+    /// starts at the intro scene instead, with the native side installed (Online.Start).
     /// </summary>
     public static void Start(string[] args)
     {
@@ -64,13 +71,15 @@ public static class Example
         errorsShown = UnityHost.Errors.Count;
         GameScene.Register();
         string what = args.Length > 0 ? args[0] : "";
+        online = what == "intro";
         switch (what)
         {
             case "game":
                 StartGame(args);
                 break;
-            // "intro": the intro scene and the lobby come with the next issue; it registers their
-            // builders here and loads SS_Project_Intro_Scene.
+            case "intro":
+                Online.Start(args);
+                break;
             default:
                 throw new ArgumentException(Usage);
         }
@@ -131,7 +140,8 @@ public static class Example
 
     /// <summary>
     /// Runs one command and returns the screen after it: frames N, seconds S, deal, open C,
-    /// drag C N D, click OBJECT[#k] METHOD, key escape, show.
+    /// drag C N D, click OBJECT[#k] METHOD [ARG...], check OBJECT, type OBJECT TEXT, key escape,
+    /// show.
     /// </summary>
     public static string Do(string commandLine)
     {
@@ -144,6 +154,10 @@ public static class Example
         catch (Exception e)
         {
             note = e.Message;
+        }
+        if (online)
+        {
+            Online.Settle();
         }
         string screen = Screen();
         return note == null ? screen : "! " + note + "\n" + screen;
@@ -173,7 +187,11 @@ public static class Example
                 Drag(Row(w[1]), int.Parse(w[2]), Row(w[3]));
                 return null;
             case "click":
-                return Click(w[1], w[2]);
+                return Click(w[1], w[2], w.Skip(3).ToArray());
+            case "check":
+                return Online.Check(w[1]);
+            case "type":
+                return Online.Type(w[1], string.Join(" ", w.Skip(2)));
             case "key":
                 if (w[1] != "escape")
                 {
@@ -185,7 +203,7 @@ public static class Example
             case "show":
                 return null;
             default:
-                return "unknown command; commands: frames N, seconds S, deal, open C, drag C N D, click OBJECT METHOD, key escape, show";
+                return "unknown command; commands: frames N, seconds S, deal, open C, drag C N D (C: a column or J, the joker), click OBJECT METHOD [ARG...], check OBJECT, type OBJECT TEXT, key escape, show";
         }
     }
 
@@ -198,6 +216,11 @@ public static class Example
 
     private static Deck Row(string column)
     {
+        // "J": the joker card's own deck, which a bought joker is dragged from.
+        if (column == "J")
+        {
+            return World.JokerDeck.Deck;
+        }
         int c = int.Parse(column);
         if (World.rowDecks == null || c < 0 || c >= World.rowDecks.Count)
         {
@@ -266,31 +289,28 @@ public static class Example
     }
 
     /// <summary>
-    /// A button's click: its message sent by name to the k-th active object of that name.
+    /// A button's click: its message sent by name to the k-th active object of that name
+    /// ("name#k"). With arguments, the public method of that name is called with them.
     /// </summary>
-    private static string Click(string name, string method)
+    private static string Click(string name, string method, string[] args)
     {
-        int k = 1;
-        int hash = name.IndexOf('#');
-        if (hash >= 0)
-        {
-            k = int.Parse(name.Substring(hash + 1));
-            name = name.Substring(0, hash);
-        }
-        GameObject target = null;
-        foreach (GameObject go in SceneRoots.Active())
-        {
-            if (go.name == name && --k == 0)
-            {
-                target = go;
-                break;
-            }
-        }
+        GameObject target = Online.Find(name);
         if (target == null)
         {
             return "no active object " + name;
         }
-        target.SendMessage(method);
+        if (args.Length > 0)
+        {
+            string note = Online.Call(target, method, args);
+            if (note != null)
+            {
+                return note;
+            }
+        }
+        else
+        {
+            target.SendMessage(method);
+        }
         UnityHost.Seconds(SettleSeconds);
         return null;
     }
@@ -312,6 +332,7 @@ public static class Example
             sb.Append(", ").Append(world.GameState).Append(Time.timeScale == 0f ? ", paused" : "").Append('\n');
             TableLines(world, sb);
         }
+        Online.Lines(sb);
         foreach (UILabel label in Labels())
         {
             sb.Append("label ").Append(label.name).Append(": ").Append(label.text.Replace('\n', ' ')).Append('\n');
@@ -474,7 +495,7 @@ public static class Example
         foreach (GameObject go in SceneRoots.Active())
         {
             UILabel label = go.GetComponent<UILabel>();
-            if (label != null && label.text.Length > 0)
+            if (label != null && label.text.Length > 0 && !Online.InRow(go))
             {
                 yield return label;
             }

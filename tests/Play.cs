@@ -3,6 +3,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +12,8 @@ using Xunit;
 
 /// <summary>
 /// Starts the example the way a player does (fresh PlayerPrefs, a fresh engine) and arranges a
-/// table through the game's own Deck and Card objects.
+/// table through the game's own Deck and Card objects. Online tests start at the intro, signed in
+/// to one server stand-in (each test on a week of the server's clock of its own).
 /// </summary>
 static class Play
 {
@@ -19,9 +22,21 @@ static class Play
     /// </summary>
     public static readonly string DeadServer = "http://127.0.0.1:" + FreePort() + "/";
 
+    /// <summary>
+    /// The game server stand-in the online tests sign in to, one for the whole run: ConnectionInfo
+    /// reads SS_SERVER_URL once per process, so its address is read here, before any test runs.
+    /// </summary>
+    public static readonly GameServer Server = StartServer();
+
     public static string Prefs;
 
-    public static string Start(string args)
+    private static int week;
+
+    /// <summary>
+    /// "intro ..." signs in to the server stand-in (or the server given); every other start has
+    /// the dead server.
+    /// </summary>
+    public static string Start(string args, string server = null)
     {
         if (Prefs != null)
         {
@@ -29,7 +44,7 @@ static class Play
         }
         Prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
         Environment.SetEnvironmentVariable("UNITY_PREFS", Prefs);
-        Environment.SetEnvironmentVariable("SS_SERVER_URL", DeadServer);
+        Environment.SetEnvironmentVariable("SS_SERVER_URL", args.StartsWith("intro") ? server ?? ServerUrl : DeadServer);
         UnityHost.Reset();
         // Missions count themselves in a static across the process; a fresh player starts at 0.
         typeof(Mission).GetField("MissionCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
@@ -159,6 +174,136 @@ static class Play
     public static string Table(string screen)
     {
         return screen.Substring(screen.IndexOf("c0:"), screen.IndexOf("stock:") - screen.IndexOf("c0:"));
+    }
+
+    /// <summary>
+    /// A new device: a native state file where nobody signed in yet.
+    /// </summary>
+    public static string Device()
+    {
+        return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+    }
+
+    /// <summary>
+    /// Signs the Kakao user in at the intro on that device (a new one by default), through the
+    /// terms when they show, and returns the lobby's screen.
+    /// </summary>
+    public static string SignIn(string user, string device = null)
+    {
+        Start("intro " + user + " " + (device ?? Device()));
+        if (Do("seconds 3").Contains("check ClauseCheckBox"))
+        {
+            Do("check ClauseCheckBox");
+            Do("check InfoCheckBox");
+            Do("click IntroMode OnClauseConfirmBtnClick");
+        }
+        return Do("click IntroMode OnKakaoLoginBtnClick");
+    }
+
+    /// <summary>
+    /// In a game just started: after the deal, lays out the four suits from the king down to the
+    /// two and three aces, plays the moves that stack them all, then confirms the results' pop-ups
+    /// (registering that total-rank name, or anonymously) up to the exit; returns every screen.
+    /// </summary>
+    public static string Win(string rankName = null)
+    {
+        Do("seconds 3");
+        Column(0, Run('S', 13, 2));
+        Column(1, Run('H', 13, 2));
+        Column(2, Run('D', 13, 2));
+        Column(3, Run('C', 13, 2));
+        Column(4, "AS");
+        Column(5, "AH");
+        Column(6, "AD");
+        Do("drag 4 0 0");
+        Do("drag 5 0 1");
+        Do("drag 6 0 2");
+        Do("deal");
+        Do("drag 0 0 3");
+        string screen = Do("seconds 15");
+        StringBuilder all = new StringBuilder(screen);
+        for (int i = 0; i < 30 && !screen.Contains("ResultUI OnResultExitBtnDown"); i++)
+        {
+            if (screen.Contains("ResultUI OnTotalRankRegConfirmBtnClick") && rankName != null)
+            {
+                Do("click ResultUI OnTotalRankCheckBoxClickByNewName");
+                Do("check NewNameCheckBox");
+                Do("type NameEditBox " + rankName);
+            }
+            string[] buttons = { "ResultUI OnOverRankConfirmBtnClick", "ResultUI OnTotalRankRegConfirmBtnClick", "MissionRewardPanel OnCloseBtnClick", "ResultUI OnMatchPanelCloseBtnClick" };
+            string command = "seconds 1";
+            foreach (string button in buttons)
+            {
+                if (screen.Contains(button))
+                {
+                    command = "click " + button;
+                }
+            }
+            screen = Do(command);
+            all.Append('\n').Append(screen);
+        }
+        return all.ToString();
+    }
+
+    /// <summary>
+    /// The text of the last label of that name on the screen(s).
+    /// </summary>
+    public static string Label(string screen, string name)
+    {
+        int at = screen.LastIndexOf("label " + name + ": ");
+        if (at < 0)
+        {
+            throw new ArgumentException("no label " + name);
+        }
+        at += name.Length + 8;
+        return screen.Substring(at, screen.IndexOf('\n', at) - at);
+    }
+
+    /// <summary>
+    /// The click name ("RankBigItem(Clone)#2") of the first list row on the screen showing that text.
+    /// </summary>
+    public static string Row(string screen, string text)
+    {
+        foreach (string line in screen.Split('\n'))
+        {
+            if (line.StartsWith("row ") && line.Contains(text))
+            {
+                return line.Substring(4, line.IndexOf(':') - 4);
+            }
+        }
+        throw new ArgumentException("no row showing " + text);
+    }
+
+    /// <summary>
+    /// Moves the server's clock on to a week of the test's own (a week after the last one), so
+    /// that the rankings hold only the test's scores; coins waiting to recharge are full again.
+    /// </summary>
+    public static void NewWeek()
+    {
+        week += 7;
+        Day(0);
+    }
+
+    /// <summary>
+    /// Sets the server's clock that many days from the test's week (-1: yesterday).
+    /// </summary>
+    public static void Day(int shift)
+    {
+        int days = week + shift;
+        GameServer.Clock = delegate { return DateTime.Now.AddDays(days); };
+    }
+
+    public static string ServerUrl
+    {
+        get { return "http://127.0.0.1:" + Server.Port + "/"; }
+    }
+
+    private static GameServer StartServer()
+    {
+        GameServer server = GameServer.Start(0);
+        Environment.SetEnvironmentVariable("SS_SERVER_URL", "http://127.0.0.1:" + server.Port + "/");
+        RuntimeHelpers.RunClassConstructor(typeof(ConnectionInfo).TypeHandle);
+        return server;
     }
 
     private static int FreePort()

@@ -12,15 +12,28 @@ using UnityEngine;
 public static class NGUITools
 {
     /// <summary>
-    /// Activates or deactivates the object and, as NGUI 2.x does, each of its children in turn.
+    /// Activates or deactivates the object. Activating also activates its children, in turn, only
+    /// when none of them is active: a child a script hid beside active ones stays hidden when its
+    /// panel shows again (ClauseUI hides its confirm button in Awake; rank rows hide their buttons).
     /// </summary>
     public static void SetActive(GameObject go, bool state)
     {
         go.SetActive(state);
+        if (!state)
+        {
+            return;
+        }
         Transform t = go.transform;
         for (int i = 0; i < t.childCount; i++)
         {
-            SetActive(t.GetChild(i).gameObject, state);
+            if (t.GetChild(i).gameObject.activeSelf)
+            {
+                return;
+            }
+        }
+        for (int i = 0; i < t.childCount; i++)
+        {
+            SetActive(t.GetChild(i).gameObject, true);
         }
     }
 

@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The lobby's jobs against the server stand-in: the rank tabs, games started from the lobby and
+/// what their end sends and shows, replays and matches, and the rewards.
+/// </summary>
+public class LobbyTests
+{
+    [Fact]
+    public void RankTabsShowTheStoredScoresLevelsAndPicturesOfThePlayerAndFriends()
+    {
+        Play.NewWeek();
+        Play.SignIn("1002");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Play.Do("click GameStartUI OnCoinMedalBtnClick");
+        string friend = Play.Win();
+        Play.SignIn("1001");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Play.Do("click GameStartUI OnCoinMedalBtnClick");
+        string mine = Play.Win();
+        string friendRow = " | 서연 | " + Play.Label(friend, "LevelLabel").Substring(4) + " | " + Play.Label(friend, "ResultScoreLabel") + " | picture blank.png";
+        string myRow = " | 민준 | " + Play.Label(mine, "LevelLabel").Substring(4) + " | " + Play.Label(mine, "ResultScoreLabel") + " | picture blank.png\n";
+
+        Play.SignIn("1001");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Assert.Contains(" | 민준 | " + Play.Label(mine, "ResultScoreLabel") + " |", Play.Do("click RankTabUI OnIndividualTabClick"));
+        string screen = Play.Do("click RankTabUI OnDailyTabClick");
+        Assert.Contains(friendRow + " | [OnMatchOrMedalBtnClick]\n", screen);
+        Assert.Contains(myRow, screen);
+        Assert.Contains(myRow, Play.Do("click RankTabUI OnWeeklyTabClick"));
+        screen = Play.Do("click RankTabUI OnTotalTabClick");
+        Assert.Contains(" | 익명 | " + Play.Label(friend, "ResultScoreLabel") + " | [OnMatchOrMedalBtnClick]\n", screen);
+        Assert.Contains(" | 익명 | " + Play.Label(mine, "ResultScoreLabel") + "\n", screen);
+    }
+
+    [Fact]
+    public void HighScoreGameSpendsItsMedalAndEndsWithRankPopupsANamedTotalRankAndItsSubmission()
+    {
+        Play.NewWeek();
+        Play.SignIn("1002");
+        int bronze = MedalManager.GetInstance().Medal[(int)MedalType.Bronze];
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Assert.Contains("mode: HighScore", Play.Do("click GameStartUI OnBronzeMedalBtnClick"));
+        Assert.Equal(bronze - 1, MedalManager.GetInstance().Medal[(int)MedalType.Bronze]);
+
+        string screen = Play.Win("챔피언");
+        Assert.Contains("stars: 1\n", screen);
+        // The personal records are all of the player's; the week's boards hold only this game.
+        Assert.Matches("label OverRankDescLabel:  이번 게임 결과가 하이스코어 리그에서 개인 기록 [0-9]+위에 등록됩니다\n", screen);
+        foreach (string rank in new[] { "일간 랭크", "주간 랭크", "통산 랭크" })
+        {
+            Assert.Contains("label OverRankDescLabel:  이번 게임 결과가 하이스코어 리그에서 " + rank + " 1위에 등록됩니다\n", screen);
+        }
+        string row = "row TotalRankBigItem(Clone)#1: 1 | 챔피언 | " + Play.Label(screen, "ResultScoreLabel") + "\n";
+        Play.Do("click ResultUI OnResultExitBtnDown");
+        Assert.Contains(row, Play.Do("click RankTabUI OnTotalTabClick"));
+        Play.SignIn("1002");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Assert.Contains(row, Play.Do("click RankTabUI OnTotalTabClick"));
+    }
+
+    [Fact]
+    public void TimeAttackGameFromTheLobbyAddsExpAndTheLevelIsKeptAtTheNextSignIn()
+    {
+        Play.NewWeek();
+        Play.SignIn("1003");
+        int silver = MedalManager.GetInstance().Medal[(int)MedalType.Silver];
+        Play.Do("click GameStartUI OnTimeAttackBtnClick");
+        Assert.Contains("mode: TimeAttack", Play.Do("click GameStartUI OnSilverMedalBtnClick"));
+        Assert.Equal(silver - 1, MedalManager.GetInstance().Medal[(int)MedalType.Silver]);
+        Assert.Contains("이번 게임 결과가 타임어택 리그에서 일간 랭크 1위에 등록됩니다", Play.Win());
+        string lobby = Play.Do("click ResultUI OnResultExitBtnDown");
+        string level = lobby.Substring(lobby.IndexOf("TA Lv."), lobby.IndexOf(" | gold") - lobby.IndexOf("TA Lv."));
+        Assert.NotEqual("TA Lv. 1 exp 0", level);
+
+        Assert.Contains(level + " |", Play.SignIn("1003"));
+    }
+
+    [Fact]
+    public void MissionFromTheLobbyAndTheAppReviewGiveJewelsAndKeepTheCoins()
+    {
+        Play.SignIn("1003");
+        MedalManager medals = MedalManager.GetInstance();
+        int coin = medals.Medal[(int)MedalType.Coin];
+        int jewel = medals.Medal[(int)MedalType.Jewel];
+        Assert.NotEqual(jewel, coin);
+        Assert.Contains("label MissionTitleLabel: 미션 1 : 스페이드 모으기\n", Play.Do("click GameStartUI OnMissionStartBtnClick"));
+        Play.Do("click MissionExplainUI OnMissionStartBtnDown");
+        for (int n = 5; n >= 1; n--)
+        {
+            Play.Do("drag " + Play.Col("A23456"[n - 1] + "S") + " 0 " + Play.Col("A23456"[n] + "S"));
+        }
+        Assert.Contains("label MissionSuccessText: 미션 성공\n", Play.Do("seconds 1"));
+        Assert.Contains(" coin " + coin + "/", Play.Do("click MissionResultUI OnExitBtnClick"));
+        Assert.Equal(jewel + 3, medals.Medal[(int)MedalType.Jewel]);
+
+        Assert.Contains(" coin " + coin + "/", Play.Do("click ConnectionInfo RequestAppRecommend"));
+        Assert.Equal(jewel + 8, medals.Medal[(int)MedalType.Jewel]);
+    }
+
+    [Fact]
+    public void LoginRewardAndLeagueRewardsAreAllShownAfterTheGame()
+    {
+        Play.NewWeek();
+        Play.Server.AddEventReward("1002", "출석 보상", "매일 접속 보상", 1, 0, 0, 0, 0, 0);
+        Play.SignIn("1002");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Play.Do("click GameStartUI OnCoinMedalBtnClick");
+        // A player whose records fill the whole personal list is the league's master.
+        foreach (UserScoreObject record in RankManager.GetInstance().playerRank[(int)RankType.HighScore])
+        {
+            record.isPlayer = true;
+        }
+
+        string screen = Play.Win();
+        Assert.Contains("label RewardTitleLabel: 출석 보상\n", screen);
+        Assert.Contains("label RewardDescLabel: highscore master\n", screen);
+        Assert.Contains("label RewardDescLabel: highscore half_master\n", screen);
+    }
+
+    [Fact]
+    public void ReplayOfAFriendsGameLoadsAsSavedAndAMatchAgainstItEndsWithItsResult()
+    {
+        Play.NewWeek();
+        Play.SignIn("1002");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Play.Do("click GameStartUI OnCoinMedalBtnClick");
+        string score = Play.Label(Play.Win(), "ResultScoreLabel").Replace(",", "");
+        ReplayMode replay = ReplayMode.GetInstance();
+        List<int>[] saved = { new List<int>(replay.dealerCardList), new List<int>(replay.moveIndex), new List<int>(replay.arrivalDeckIndex) };
+
+        Play.SignIn("1001");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        string row = Play.Row(Play.Do("click RankTabUI OnDailyTabClick"), "서연");
+        Assert.Contains("label ReplayNameLabel: 서연\n", Play.Do("click " + row + " OnReplayStart"));
+        Assert.Equal(saved, ReplayMode.GetInstance().replayDataInfo.replayData);
+        Assert.Contains("mode: Replay", Play.Do("click SubMenuManager OnReplayStartBtnClick"));
+
+        Play.Do("click GameMainUI OnGameEndBtnClick");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        row = Play.Row(Play.Do("click RankTabUI OnDailyTabClick"), "서연");
+        Assert.Contains("label MatchNameLabel: 서연\n", Play.Do("click " + row + " OnMatchOrMedalBtnClick"));
+        Play.Do("click SubMenuManager OnMatchStartBtnClick");
+        Assert.Equal(GameSubType.Match, GameMgr.self.gameSubType);
+        string screen = Play.Win();
+        Assert.Equal(score, Play.Label(screen, "TargetScoreLabel"));
+        bool won = int.Parse(Play.Label(screen, "MyScoreLabel")) > int.Parse(score);
+        Assert.Contains(won ? "label MatchWinText: 승리\n" : "label MatchLoseText: 패배\n", screen);
+    }
+}
