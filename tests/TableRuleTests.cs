@@ -75,7 +75,7 @@ public class TableRuleTests
         {
             Card card = Play.Find(name);
             card.Deck = Play.World.Dealer.Deck;
-            card.Visible = false;
+            card.Visible = card.IsDragable = false;
         }
         Play.Place();
 
@@ -93,6 +93,7 @@ public class TableRuleTests
         Play.Start("game highscore");
         Play.Column(0, "9H", "8H", "7H");
         Play.Column(1, "(2C)");
+        Play.Column(2, "(6H)", "(6D)", "(TH)", "(TD)", "(4S)");
         Card two = Play.Find("2C");
         two.IsSwap = true;
         UnityEngine.Random.seed = 3;
