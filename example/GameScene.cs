@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using static SceneParts;
 
 /// <summary>
 /// Builds SS_Project_Game_Scene as its scene file would: the table (cameras, background collider,
@@ -458,53 +459,5 @@ public static class GameScene
         Texture2D texture = new Texture2D(64, 64);
         texture.name = name;
         return texture;
-    }
-
-    /// <summary>
-    /// A new object under parent (a scene root when null), on the UI layer when under the UI root.
-    /// </summary>
-    private static GameObject Obj(string name, Transform parent, bool active = true)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null)
-        {
-            go.transform.parent = parent;
-            go.layer = parent.gameObject.layer;
-        }
-        else
-        {
-            SceneRoots.Add(go);
-        }
-        if (!active)
-        {
-            go.SetActive(false);
-        }
-        return go;
-    }
-
-    private static T Add<T>(string name, Transform parent, bool active = true) where T : Component
-    {
-        return Obj(name, parent, active).AddComponent<T>();
-    }
-
-    private static UILabel Label(string name, Transform parent, string text = "", bool active = true)
-    {
-        UILabel label = Add<UILabel>(name, parent, active);
-        label.text = text;
-        return label;
-    }
-
-    private static UISprite Sprite(string name, Transform parent, string spriteName = "", bool active = true)
-    {
-        UISprite sprite = Add<UISprite>(name, parent, active);
-        sprite.spriteName = spriteName;
-        return sprite;
-    }
-
-    private static UIButton Button(string name, Transform parent, string target, string method, bool active = true)
-    {
-        UIButton button = Add<UIButton>(name, parent, active);
-        Buttons[button.gameObject] = target + " " + method;
-        return button;
     }
 }

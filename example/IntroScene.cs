@@ -102,7 +102,7 @@ public static class SceneParts
     }
 
     /// <summary>
-    /// A new object under parent (a scene root when null).
+    /// A new object under parent (a scene root when null), on the parent's layer.
     /// </summary>
     public static GameObject Obj(string name, Transform parent, bool active = true)
     {
@@ -110,6 +110,7 @@ public static class SceneParts
         if (parent != null)
         {
             go.transform.parent = parent;
+            go.layer = parent.gameObject.layer;
         }
         else
         {
