@@ -29,7 +29,7 @@ public static class LobbyScene
         background.mailInfoCount.gameObject.AddComponent<Animation>();
         background.mailInfoCount.infoCountLabel = SceneParts.Label("MailInfoCountLabel", background.mailInfoCount.transform);
 
-        BuildRankTabs(ui);
+        RankTabUI rankTab = BuildRankTabs(ui);
 
         GameStartUI start = SceneParts.Add<GameStartUI>("GameStartUI", ui);
         SceneParts.Button("HighScoreBtn", start.transform, "GameStartUI", "OnHighScoreBtnClick");
@@ -72,10 +72,10 @@ public static class LobbyScene
             missionTab.gridList[i] = SceneParts.Add<UIGrid>(missionTabs[i] + "Grid", missionTab.transform, false);
         }
 
-        BuildSubMenus(ui);
+        BuildSubMenus(ui, rankTab);
     }
 
-    private static void BuildRankTabs(Transform ui)
+    private static RankTabUI BuildRankTabs(Transform ui)
     {
         RankTabUI rankTab = SceneParts.Add<RankTabUI>("RankTabUI", ui);
         string[] tabs = { "Individual", "Daily", "Weekly", "Total" };
@@ -147,6 +147,7 @@ public static class LobbyScene
         bigTotal.matchBtn = SceneParts.RowButton(bigTotal.transform, "MatchBtn", "OnMatchOrMedalBtnClick");
         bigTotal.textColor = RankColors();
         rankTab.totalRankUI.bigItem = bigTotal;
+        return rankTab;
     }
 
     /// <summary>
@@ -258,9 +259,10 @@ public static class LobbyScene
         friendTab.inviteTicketPanel.ticketCountLabel = SceneParts.Label("TicketCountLabel", friendTab.inviteTicketPanel.transform);
     }
 
-    private static void BuildSubMenus(Transform ui)
+    private static void BuildSubMenus(Transform ui, RankTabUI rankTab)
     {
         SubMenuManager menus = SceneParts.Add<SubMenuManager>("SubMenuManager", ui);
+        menus.rankTabUI = rankTab;
         Transform t = menus.transform;
 
         menus.standByMenu = SceneParts.Obj("StandByMenu", t, false);

@@ -1476,8 +1476,8 @@ public class RankManager : MonoBehaviour
 				}
 				else if (json.result == "ALREADY_EXISTS")
 				{
-					MedalPesterErrorCode = 2;
 					MedalPesterErrorMsg = json.message;
+					MedalPesterErrorCode = 2;
 				}
 				else if (json.result == "ERROR_OCCURED")
 				{

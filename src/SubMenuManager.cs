@@ -43,6 +43,11 @@ public class SubMenuManager : MonoBehaviour
     public GameObject jewelBuyMenu;
     public UILabel jewelBuyMsgLabel;
 
+    /// <summary>
+    /// The lobby's rank grids, whose row of a friend just asked for a medal loses its button.
+    /// </summary>
+    public RankTabUI rankTabUI;
+
     RankTermType pesterTermType;
     int pesterRank;
 
@@ -187,9 +192,10 @@ public class SubMenuManager : MonoBehaviour
             rankType = RankType.HighScore;
         }
 
-        RankManager.GetInstance().RequestMedalPester(KakaoManager.GetInstance().medalPesterMsgFriend.user_id, GetPesterMedalType(),
+        string targetUID = KakaoManager.GetInstance().medalPesterMsgFriend.user_id;
+        RankManager.GetInstance().RequestMedalPester(targetUID, GetPesterMedalType(),
             pesterTermType, rankType, KakaoManager.GetInstance().GetPlayerInfo().nickname);
-        StartCoroutine(MedalPesterResponse());
+        StartCoroutine(MedalPesterResponse(rankType, targetUID));
     }
 
     /// <summary>
@@ -225,10 +231,11 @@ public class SubMenuManager : MonoBehaviour
     }
 
     /// <summary>
-    /// MedalPesterErrorCode -1 means no reply yet: 1 is sent, 2 shows the server's message, 0 is
-    /// an error.
+    /// MedalPesterErrorCode -1 means no reply yet: 1 is sent (the rank is kept as asked and the
+    /// friend's row of yesterday's or last week's grid loses its button), 2 shows the server's
+    /// message, 0 is an error.
     /// </summary>
-    IEnumerator MedalPesterResponse()
+    IEnumerator MedalPesterResponse(RankType rankType, string targetUID)
     {
         OpenStandByMenu();
 
@@ -239,7 +246,19 @@ public class SubMenuManager : MonoBehaviour
 
         CloseStandByMenu();
 
-        if (RankManager.GetInstance().MedalPesterErrorCode == 2)
+        if (RankManager.GetInstance().MedalPesterErrorCode == 1)
+        {
+            MedalManager.GetInstance().SetMedalPesterRestraint(rankType, pesterTermType, pesterRank);
+            if (pesterTermType == RankTermType.LastWeek)
+            {
+                rankTabUI.weeklyRankUI.RefreshRankItem(rankType, targetUID);
+            }
+            else
+            {
+                rankTabUI.dailyRankUI.RefreshRankItem(rankType, targetUID);
+            }
+        }
+        else if (RankManager.GetInstance().MedalPesterErrorCode == 2)
         {
             OpenErrorMsg(RankManager.GetInstance().MedalPesterErrorMsg);
         }

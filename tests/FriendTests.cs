@@ -7,30 +7,35 @@ using Xunit;
 public class FriendTests
 {
     [Fact]
-    public void MedalRequestReachesTheFriendsMailboxItsAcceptTheRequesterAndARepeatIsRefused()
+    public void MedalRequestTakesTheRowsButtonReachesTheFriendsMailboxItsAcceptTheRequesterAndARepeatIsRefused()
     {
         Play.NewWeek();
-        Play.Day(-1);
-        Play.SignIn("1002");
-        Play.Do("click GameStartUI OnHighScoreBtnClick");
-        Play.Do("click GameStartUI OnCoinMedalBtnClick");
-        string score = Play.Label(Play.Win(), "ResultScoreLabel");
+        string score = null;
+        foreach (int day in new[] { -7, -1 })
+        {
+            Play.Day(day);
+            Play.SignIn("1002");
+            Play.Do("click GameStartUI OnHighScoreBtnClick");
+            Play.Do("click GameStartUI OnCoinMedalBtnClick");
+            score = Play.Label(Play.Win(), "ResultScoreLabel");
+        }
         Play.Day(0);
 
         Play.SignIn("1001");
-        int silver = MedalManager.GetInstance().Medal[(int)MedalType.Silver];
+        MedalManager medals = MedalManager.GetInstance();
+        int silver = medals.Medal[(int)MedalType.Silver];
         Play.Do("click GameStartUI OnHighScoreBtnClick");
         string screen = Play.Do("click RankTabUI OnDailyTabClick");
         Assert.Contains(": 1 | 서연 | ", screen);
         Assert.Contains(" | " + score + " | 1 | picture blank.png | [OnMatchOrMedalBtnClick]\n", screen);
         string row = Play.Row(screen, "서연");
         Assert.Contains("label PesterNameLabel: 서연\n", Play.Do("click " + row + " OnMatchOrMedalBtnClick"));
-        Assert.DoesNotContain("ErrorMsgLabel", Play.Do("click SubMenuManager OnPesterConfirmBtnClick"));
-        Play.Do("click " + row + " OnMatchOrMedalBtnClick");
-        Play.Do("click SubMenuManager OnPesterConfirmBtnClick");
-        // The refusal's message is set just after its code, on the answer's thread, so only the
-        // error pop-up itself is certain to show.
-        Assert.True(Play.Get<SubMenuManager>("SubMenuManager").errorMenu.activeSelf);
+        screen = Play.Do("click SubMenuManager OnPesterConfirmBtnClick");
+        Assert.DoesNotContain("ErrorMsgLabel", screen);
+        Assert.Contains(" | " + score + " | picture blank.png\n", screen);
+        Assert.True(medals.GetMedalPesterRestraint(RankType.HighScore, RankTermType.YesterDay, 1));
+        Play.Do("click SubMenuManager OpenPesterMenu YesterDay 1002 서연 1");
+        Assert.Contains("label ErrorMsgLabel: 이미 메달을 조른 친구입니다.\n", Play.Do("click SubMenuManager OnPesterConfirmBtnClick"));
 
         screen = Play.SignIn("1002");
         Assert.Contains("label MailInfoCountLabel: 1\n", screen);
@@ -40,6 +45,13 @@ public class FriendTests
         Assert.Contains("row MailReceiveItem(Clone)#1: 서연 | 1 | [OnConfirmBtnClick]\n", screen);
         Assert.Equal(silver + 1, MedalManager.GetInstance().Medal[(int)MedalType.Silver]);
         Assert.DoesNotContain("MailReceiveItem", Play.Do("click MailReceiveItem(Clone)#1 OnConfirmBtnClick"));
+
+        // Last week's board: the weekly grid's row loses its button in the same way.
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        row = Play.Row(Play.Do("click RankTabUI OnWeeklyTabClick"), "서연");
+        Play.Do("click " + row + " OnMatchOrMedalBtnClick");
+        Assert.EndsWith(" | picture blank.png", Play.Line(Play.Do("click SubMenuManager OnPesterConfirmBtnClick"), "row " + row + ":"));
+        Assert.True(MedalManager.GetInstance().GetMedalPesterRestraint(RankType.HighScore, RankTermType.LastWeek, 1));
         Assert.DoesNotContain("MailReceiveItem", Play.SignIn("1001"));
     }
 
