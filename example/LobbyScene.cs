@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Builds SS_Project_Login_Scene, the lobby, as its scene file would: the background with the mail
 /// badge, the game start, the four rank tabs (each a dragged panel holding its grid and the grid's
-/// row prefabs), the friend tabs with the invite list and the ticket count, the mailbox, the
+/// row prefabs), the friend tabs with the friends who play, the invite list and the ticket count, the mailbox, the
 /// mission tabs, the shop and SubMenuManager's pop-ups. Pop-ups and hidden panels start inactive;
 /// widgets a panel shows one by one are its siblings, as showing a panel shows its children.
 /// Rows are clones of the prefabs here, named after them with "(Clone)".
@@ -40,7 +40,7 @@ public static class LobbyScene
         }
         SceneParts.Button("MissionStartBtn", start.transform, "GameStartUI", "OnMissionStartBtnClick");
 
-        BuildFriendTabs(ui);
+        FriendTabUI friendTab = BuildFriendTabs(ui);
 
         AddMailItem mail = SceneParts.Add<AddMailItem>("AddMailItem", ui);
         mail.gameObject.AddComponent<UIGrid>().maxPerLine = 1;
@@ -72,7 +72,7 @@ public static class LobbyScene
             missionTab.gridList[i] = SceneParts.Add<UIGrid>(missionTabs[i] + "Grid", missionTab.transform, false);
         }
 
-        BuildSubMenus(ui, rankTab);
+        BuildSubMenus(ui, rankTab, friendTab.inviteTicketPanel);
     }
 
     private static RankTabUI BuildRankTabs(Transform ui)
@@ -225,7 +225,7 @@ public static class LobbyScene
         return new Color[] { new Color(1f, 0.84f, 0f, 1f), new Color(0.75f, 0.75f, 0.75f, 1f), new Color(0.8f, 0.5f, 0.2f, 1f) };
     }
 
-    private static void BuildFriendTabs(Transform ui)
+    private static FriendTabUI BuildFriendTabs(Transform ui)
     {
         FriendTabUI friendTab = SceneParts.Add<FriendTabUI>("FriendTabUI", ui);
         string[] tabs = { "FriendView", "FriendInvite" };
@@ -241,11 +241,16 @@ public static class LobbyScene
             friendTab.panelList[i] = SceneParts.Add<UIPanel>(tabs[i] + "Panel", friendTab.transform, i == 0);
         }
 
+        AddAppFriendItem appFriends = SceneParts.Add<AddAppFriendItem>("AddAppFriendItem", friendTab.panelList[0].transform);
+        FriendGrid(appFriends);
+        AppFriendItem appFriend = SceneParts.Row<AppFriendItem>("AppFriendItem");
+        appFriend.userNameLabel = SceneParts.Label("UserNameLabel", appFriend.transform);
+        appFriend.imgMaterial = Managers.Asset("Materials/ProfileImg");
+        appFriend.profileTexture = SceneParts.Add<UITexture>("ProfileTexture", appFriend.transform);
+        appFriends.appFriendItem = appFriend;
+
         AddFriendItem friends = SceneParts.Add<AddFriendItem>("AddFriendItem", friendTab.panelList[1].transform);
-        UIGrid layout = friends.gameObject.AddComponent<UIGrid>();
-        layout.maxPerLine = 3;
-        layout.cellWidth = 235f;
-        layout.cellHeight = 235f;
+        FriendGrid(friends);
         friends.parentPanel = friendTab.panelList[1];
         FriendItem row = SceneParts.Row<FriendItem>("FriendItem");
         row.userNameLabel = SceneParts.Label("UserNameLabel", row.transform);
@@ -257,9 +262,21 @@ public static class LobbyScene
         friendTab.inviteTicketPanel = SceneParts.Add<InviteTicketPanel>("InviteTicketPanel", friendTab.transform, false);
         SceneParts.Label("InviteTicketTitleLabel", friendTab.inviteTicketPanel.transform, "초대 티켓");
         friendTab.inviteTicketPanel.ticketCountLabel = SceneParts.Label("TicketCountLabel", friendTab.inviteTicketPanel.transform);
+        return friendTab;
     }
 
-    private static void BuildSubMenus(Transform ui, RankTabUI rankTab)
+    /// <summary>
+    /// A friend tab's grid: three rows of pictures to a line.
+    /// </summary>
+    private static void FriendGrid(Component friends)
+    {
+        UIGrid layout = friends.gameObject.AddComponent<UIGrid>();
+        layout.maxPerLine = 3;
+        layout.cellWidth = 235f;
+        layout.cellHeight = 235f;
+    }
+
+    private static void BuildSubMenus(Transform ui, RankTabUI rankTab, InviteTicketPanel inviteTicketPanel)
     {
         SubMenuManager menus = SceneParts.Add<SubMenuManager>("SubMenuManager", ui);
         menus.rankTabUI = rankTab;
@@ -291,13 +308,15 @@ public static class LobbyScene
         SceneParts.Button("PesterConfirmBtn", menus.pesterMenu.transform, "SubMenuManager", "OnPesterConfirmBtnClick");
         SceneParts.Button("PesterCloseBtn", menus.pesterMenu.transform, "SubMenuManager", "OnCloseBtnClick");
 
-        // The invite itself is the Kakao plug-in's; it answers KakaoManager.KakaoTicketInviteComplete.
+        // The confirm asks the Kakao plug-in to send the invite; it answers KakaoManager.KakaoTicketInviteComplete.
         menus.inviteMenu = SceneParts.Obj("InviteMenu", t, false);
         SceneParts.Label("InviteTitleLabel", menus.inviteMenu.transform, "친구 초대");
         menus.inviteNameLabel = SceneParts.Label("InviteNameLabel", menus.inviteMenu.transform);
+        SceneParts.Button("InviteConfirmBtn", menus.inviteMenu.transform, "SubMenuManager", "OnInviteConfirmBtnClick");
         SceneParts.Button("InviteCloseBtn", menus.inviteMenu.transform, "SubMenuManager", "OnCloseBtnClick");
 
         menus.ticketInviteMenu = SceneParts.Obj("TicketInviteMenu", t, false);
+        menus.inviteTicketPanel = inviteTicketPanel;
         SceneParts.Label("TicketInviteLabel", menus.ticketInviteMenu.transform, "초대 메시지를 보냈습니다. 초대 보상을 받으세요.");
         SceneParts.Button("TicketInviteConfirmBtn", menus.ticketInviteMenu.transform, "SubMenuManager", "OnTicketInviteConfirmBtnClick");
 

@@ -22,7 +22,7 @@ public static class Online
     private static readonly Type[] rowTypes =
     {
         typeof(IndividualBigDataItem), typeof(IndividualBigItem), typeof(IndividualItem), typeof(LastWeekIndicator),
-        typeof(RankBigItem), typeof(RankItem), typeof(TotalRankBigItem), typeof(TotalRankItem), typeof(FriendItem),
+        typeof(RankBigItem), typeof(RankItem), typeof(TotalRankBigItem), typeof(TotalRankItem), typeof(AppFriendItem), typeof(FriendItem),
         typeof(MailItem), typeof(MailReceiveItem),
     };
 

@@ -37,6 +37,11 @@ public class SubMenuManager : MonoBehaviour
 
     public GameObject ticketInviteMenu;
 
+    /// <summary>
+    /// The invite tab's ticket count, refreshed when an invite's reward is given.
+    /// </summary>
+    public InviteTicketPanel inviteTicketPanel;
+
     public GameObject errorMenu;
     public UILabel errorMsgLabel;
 
@@ -283,14 +288,25 @@ public class SubMenuManager : MonoBehaviour
         inviteNameLabel.text = info.nickname;
     }
 
+    /// <summary>
+    /// Sends the Kakao invite message to the friend; the native side answers with
+    /// KakaoManager.KakaoTicketInviteComplete, or KakaoErrorMsg when Kakao refuses.
+    /// </summary>
+    public void OnInviteConfirmBtnClick()
+    {
+        NGUITools.SetActive(inviteMenu, false);
+
+        AndroidManager.GetInstance().CallJavaFunc("KakaoInviteBtnClick", new object[] { KakaoManager.GetInstance().inviteMsgFriend.user_id });
+    }
+
     public void OpenTicketInviteComplete()
     {
         NGUITools.SetActive(ticketInviteMenu, true);
     }
 
     /// <summary>
-    /// Claims the invite's reward for the friend invited last; the server's message shows when it
-    /// refuses.
+    /// Claims the invite's reward for the friend invited last, which the invite tab's count shows;
+    /// the server's message shows when it refuses.
     /// </summary>
     public void OnTicketInviteConfirmBtnClick()
     {
@@ -301,6 +317,10 @@ public class SubMenuManager : MonoBehaviour
         if (ConnectionInfo.GetInstance().GetResponseType() == ResponseType.RT_ERROR)
         {
             OpenErrorMsg(ConnectionInfo.GetInstance().GetResponseMsg());
+        }
+        else
+        {
+            inviteTicketPanel.InitTickeCount();
         }
     }
 

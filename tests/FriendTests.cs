@@ -1,8 +1,8 @@
 using Xunit;
 
 /// <summary>
-/// Friends: medal requests from the rankings to the mailbox and back, refusing them, and the
-/// invite list with its ticket.
+/// Friends: medal requests from the rankings to the mailbox and back, refusing them, the friends
+/// who play, and the invite list with its ticket.
 /// </summary>
 public class FriendTests
 {
@@ -39,7 +39,8 @@ public class FriendTests
 
         screen = Play.SignIn("1002");
         Assert.Contains("label MailInfoCountLabel: 1\n", screen);
-        Assert.Contains("label EmptyMailLabel:", Play.Do("click " + Play.Row(screen, "민준") + " OnAcceptBtnClick"));
+        Assert.Contains("row MailItem(Clone)#1: 민준 | ", screen);
+        Assert.Contains("label EmptyMailLabel:", Play.Do("click MailItem(Clone)#1 OnAcceptBtnClick"));
 
         screen = Play.SignIn("1001");
         Assert.Contains("row MailReceiveItem(Clone)#1: 서연 | 1 | [OnConfirmBtnClick]\n", screen);
@@ -77,7 +78,7 @@ public class FriendTests
     }
 
     [Fact]
-    public void FriendsListInvitesAllButBlockedFriendsAndAnInviteEarnsATicketKeepingTheCoins()
+    public void FriendsTabListsWhoPlaysAndAnInviteSentFromItsPopupEarnsATicketOnceKeepingTheCoins()
     {
         Play.SignIn("1001");
         MedalManager medals = MedalManager.GetInstance();
@@ -89,10 +90,16 @@ public class FriendTests
         Assert.Contains("row FriendItem(Clone)#2: 도윤 | picture blank.png\n", screen);
 
         Assert.Contains("label InviteNameLabel: 하은\n", Play.Do("click FriendItem(Clone)#1 OnInviteBtnClick"));
-        Play.Do("click KakaoManager KakaoTicketInviteComplete");
-        Play.Do("click SubMenuManager OnTicketInviteConfirmBtnClick");
+        Assert.Contains("label TicketInviteLabel:", Play.Do("click SubMenuManager OnInviteConfirmBtnClick"));
+        Assert.Contains("label TicketCountLabel: " + (ticket + 1) + "\n", Play.Do("click SubMenuManager OnTicketInviteConfirmBtnClick"));
         Assert.Equal(ticket + 1, medals.Medal[(int)MedalType.Ticket]);
         Assert.Equal(coin, medals.Medal[(int)MedalType.Coin]);
-        Assert.Contains("label TicketCountLabel: " + (ticket + 1) + "\n", Play.Do("click FriendTabUI OnFriendInviteTabClick"));
+        Play.Do("click FriendItem(Clone)#1 OnInviteBtnClick");
+        Play.Do("click SubMenuManager OnInviteConfirmBtnClick");
+        Assert.Contains("label ErrorMsgLabel: 이미 받은 보상입니다.\n", Play.Do("click SubMenuManager OnTicketInviteConfirmBtnClick"));
+
+        screen = Play.Do("click FriendTabUI OnFriendViewTabClick");
+        Assert.Contains("row AppFriendItem(Clone)#1: 서연 | picture blank.png\n", screen);
+        Assert.Contains("row AppFriendItem(Clone)#2: 지호 | picture blank.png\n", screen);
     }
 }

@@ -116,6 +116,9 @@ public static class NativeActivity
                 case "OnGkeySetting":
                     Kept.gkey = args.Length > 0 ? Convert.ToString(args[0]) : null;
                     break;
+                case "KakaoInviteBtnClick":
+                    UnityHost.UnitySendMessage("KakaoManager", "KakaoTicketInviteComplete", "");
+                    break;
                 case "KakaoGameBlockUser":
                     Kept.game_blocked = true;
                     break;
