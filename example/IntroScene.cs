@@ -57,12 +57,12 @@ public static class IntroScene
         SceneParts.Button("GameEndCancelBtn", gameEnd.transform, "GameEndUI", "OnCancelBtnClick");
         intro.gameEndUI = gameEnd;
 
-        // The retry restarts the intro (IntroMode's handler): LoginErrorUI's own one only reloads
-        // the profile, which signs nobody in.
+        // The retry reloads the device user's profile (IntroMode.OnLoadUserInfoAgain), which logs
+        // in to the server again.
         LoginErrorUI retry = SceneParts.Add<LoginErrorUI>("LoginErrorUI", ui, false);
         retry.introMode = intro;
         retry.errorDescLabel = SceneParts.Label("LoginErrorDescLabel", retry.transform);
-        SceneParts.Button("LoginErrorRetryBtn", retry.transform, "IntroMode", "OnErrorConfirmBtnClick");
+        SceneParts.Button("LoginErrorRetryBtn", retry.transform, "LoginErrorUI", "OnErrorConfirmBtnClick");
         SceneParts.Button("LoginErrorQuitBtn", retry.transform, "LoginErrorUI", "OnErrorCancelBtnClick");
         intro.retryGameEndErrorUI = retry;
 

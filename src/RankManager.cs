@@ -264,6 +264,7 @@ public class RankManager : MonoBehaviour
 		if (response.ErrorException != null)
 		{
 			introMode.ServerErrorHandle(ServerErrorType.LoadUserInfoError, ErrorPopupType.RetryAndGameEnd, string.Empty);
+			return;
 		}
 
 		// Every numeric field in the login reply arrives as a string and goes through int.Parse. A

@@ -51,21 +51,30 @@ public class IntroTests
     }
 
     [Fact]
-    public void SignInErrorShowsTheRetryPopupWhoseRetrySignsIn()
+    public void SignInErrorsShowTheRetryPopupWhoseRetrySignsInOnceTheServerAnswers()
     {
-        Play.Start("intro 1001 " + Play.Device());
+        Play.Start("intro 1001 " + Play.Device(), Play.DeadServer);
         Play.Do("seconds 3");
-        NativeActivity.FailNextLogin = true;
-        string screen = Play.Do("click IntroMode OnKakaoLoginBtnClick");
-        Assert.Contains("label LoginErrorDescLabel: 계정 정보를 불러오는데 실패했습니다\n", screen);
-        Assert.DoesNotContain("lobby: ", screen);
-
-        Play.Do("click IntroMode OnErrorConfirmBtnClick");
-        Assert.Contains("check ClauseCheckBox", Play.Do("seconds 3"));
         Play.Do("check ClauseCheckBox");
         Play.Do("check InfoCheckBox");
         Play.Do("click IntroMode OnClauseConfirmBtnClick");
-        Assert.Contains("lobby: ", Play.Do("click IntroMode OnKakaoLoginBtnClick"));
+        string screen = Play.Do("click IntroMode OnKakaoLoginBtnClick");
+        Assert.Contains("label LoginErrorDescLabel: 계정 정보를 불러오는데 실패했습니다\n", screen);
+        Assert.Contains("buttons: LoginErrorUI OnErrorConfirmBtnClick | LoginErrorUI OnErrorCancelBtnClick", screen);
+        Assert.DoesNotContain("error: ", screen);
+        using (GameServer.Start(new System.Uri(Play.DeadServer).Port))
+        {
+            screen = Play.Do("click LoginErrorUI OnErrorConfirmBtnClick");
+        }
+        Assert.Contains("lobby: TimeAttack | HS Lv. 1 exp 0 | TA Lv. 1 exp 0 | gold 1 silver 2 bronze 3 coin 5/5 | jewel 0 ticket 0\n", screen);
+
+        Play.Start("intro 1001 " + Play.Device());
+        Play.Do("seconds 3");
+        NativeActivity.FailNextLogin = true;
+        screen = Play.Do("click IntroMode OnKakaoLoginBtnClick");
+        Assert.Contains("label LoginErrorDescLabel: 계정 정보를 불러오는데 실패했습니다\n", screen);
+        Assert.DoesNotContain("lobby: ", screen);
+        Assert.Contains("lobby: ", Play.Do("click LoginErrorUI OnErrorConfirmBtnClick"));
     }
 
     [Fact]
@@ -106,18 +115,11 @@ public class IntroTests
     }
 
     [Fact]
-    public void UnknownCheckAnswerShowsTheTermsAndADownServerTheRetryPopupAndAPendingMedal()
+    public void UnknownCheckAnswerShowsTheTermsAndAGameWithTheServerDownKeepsItsMedalPending()
     {
         Play.Start("intro 1001 " + Play.Device());
         Play.Do("click IntroMode AutoLogin yes");
         Assert.Contains("check ClauseCheckBox", Play.Do("show"));
-
-        Play.Start("intro 1001 " + Play.Device(), Play.DeadServer);
-        Play.Do("seconds 3");
-        Play.Do("check ClauseCheckBox");
-        Play.Do("check InfoCheckBox");
-        Play.Do("click IntroMode OnClauseConfirmBtnClick");
-        Assert.Contains("label LoginErrorDescLabel: 계정 정보를 불러오는데 실패했습니다\n", Play.Do("click IntroMode OnKakaoLoginBtnClick"));
 
         // In a game with the server down, the joker's gold medal stays pending for the next request.
         Play.Start("game highscore");

@@ -111,7 +111,7 @@ public static class NativeActivity
                     SignIn();
                     break;
                 case "LoadLocalUserInfo":
-                    UnityHost.UnitySendMessage("KakaoManager", "GetLocalUserInfo", Profile(User(userId)).ToString(Formatting.None));
+                    SendUser();
                     break;
                 case "OnGkeySetting":
                     Kept.gkey = args.Length > 0 ? Convert.ToString(args[0]) : null;
@@ -138,10 +138,7 @@ public static class NativeActivity
     }
 
     /// <summary>
-    /// Signs the device's user in and sends what the intro needs, in the order it needs it: the
-    /// profile before the access token (the server login sends its ids) and before the app friends
-    /// (their id list ends with it); the intro's texts and the friends before the app friends,
-    /// which lead to the lobby load.
+    /// Signs the device's user in, then sends what the intro needs (SendUser).
     /// </summary>
     private static void SignIn()
     {
@@ -152,6 +149,18 @@ public static class NativeActivity
             return;
         }
         Kept.signed_in_user = userId;
+        UnityHost.UnitySendMessage("IntroMode", "KakaoLoginComplete", "");
+        SendUser();
+    }
+
+    /// <summary>
+    /// Sends the device user's profile and what follows it, in the order the intro needs it: the
+    /// profile before the access token (the server login sends its ids) and before the app friends
+    /// (their id list ends with it); the intro's texts and the friends before the app friends,
+    /// which lead to the lobby load. The sign-in and a reload of the profile both send it.
+    /// </summary>
+    private static void SendUser()
+    {
         JArray friends = new JArray();
         JArray appFriends = new JArray();
         foreach (JObject user in users)
@@ -161,7 +170,6 @@ public static class NativeActivity
                 ((bool)user["app_user"] ? appFriends : friends).Add(Profile(user));
             }
         }
-        UnityHost.UnitySendMessage("IntroMode", "KakaoLoginComplete", "");
         UnityHost.UnitySendMessage("KakaoManager", "GetLocalUserInfo", Profile(User(userId)).ToString(Formatting.None));
         UnityHost.UnitySendMessage("IntroMode", "LoadingKakaoLocalUserInfo", "");
         UnityHost.UnitySendMessage("KakaoManager", "GetAccessToken", Convert.ToBase64String(RandomNumberGenerator.GetBytes(24)));
