@@ -587,11 +587,12 @@ public class GameWorld : MonoBehaviour {
     }
 
     /// <summary>
-    /// TimeAttack and Mission need only the number to be one lower. Other modes also need the same
-    /// color. A joker on either side is never wrong.
+    /// TimeAttack, Mission and Replay (which stacks the runs its game stacked, whatever their
+    /// colors) need only the number to be one lower. Other modes also need the same color. A joker
+    /// on either side is never wrong.
     /// </summary>
     public bool IsWrongPlacement(Card card1, Card card2){
-		if(GameMgr.self.gameType == GameType.TimeAttack || GameMgr.self.gameType == GameType.Mission){
+		if(GameMgr.self.gameType == GameType.TimeAttack || GameMgr.self.gameType == GameType.Mission || GameMgr.self.gameType == GameType.Replay){
 			if(card1.Number + 1 == card2.Number){
     			return false;
     		}

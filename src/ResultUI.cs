@@ -673,10 +673,12 @@ public class ResultUI : MonoBehaviour
         ReplayDataInfo dataInfo = ReplayMode.GetInstance().replayDataInfo;
 
         // Not beating the opponent submits the score here with an empty name and ends the flow,
-        // skipping the rank announcements. A win goes on to the rank checks and records the
+        // skipping the rank announcements; the start and level bonuses that Exp reports on a win
+        // are reported first, with no experience. A win goes on to the rank checks and records the
         // challenge.
         if (dataInfo == null || int.Parse(dataInfo.score) >= this.gameScore)
         {
+            Score.self.SetResultScore(this.addScore + this.addScoreByLevel);
             OnPlayScoreRecord(string.Empty);
             State = ResultState.End;
         }

@@ -121,12 +121,13 @@ public class LobbyTests
     }
 
     [Fact]
-    public void ReplayOfAFriendsGameLoadsAsSavedAndAMatchAgainstItEndsWithItsResult()
+    public void ReplayOfAFriendsGameLoadsAsSavedAndALostMatchAgainstItIsRecordedAndNotOfferedAgain()
     {
         Play.NewWeek();
         Play.SignIn("1002");
         Play.Do("click GameStartUI OnHighScoreBtnClick");
-        Play.Do("click GameStartUI OnCoinMedalBtnClick");
+        // The gold medal's stars put her score above the same game played without them.
+        Play.Do("click GameStartUI OnGoldMedalBtnClick");
         string score = Play.Label(Play.Win(), "ResultScoreLabel").Replace(",", "");
         ReplayMode replay = ReplayMode.GetInstance();
         List<int>[] saved = { new List<int>(replay.dealerCardList), new List<int>(replay.moveIndex), new List<int>(replay.arrivalDeckIndex) };
@@ -146,7 +147,36 @@ public class LobbyTests
         Assert.Equal(GameSubType.Match, GameMgr.self.gameSubType);
         string screen = Play.Win();
         Assert.Equal(score, Play.Label(screen, "TargetScoreLabel"));
-        bool won = int.Parse(Play.Label(screen, "MyScoreLabel")) > int.Parse(score);
-        Assert.Contains(won ? "label MatchWinText: 승리\n" : "label MatchLoseText: 패배\n", screen);
+        Assert.Contains("label MatchLoseText: 패배\n", screen);
+
+        Play.Do("click ResultUI OnResultExitBtnDown");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        string board = Play.Do("click RankTabUI OnDailyTabClick");
+        Assert.Contains(" | 민준 | 1 | " + Play.Label(screen, "ResultScoreLabel") + " | picture blank.png\n", board);
+        screen = Play.Do("click " + Play.Row(board, "서연") + " OnMatchOrMedalBtnClick");
+        Assert.Contains("label MatchNameLabel: 서연\n", screen);
+        Assert.DoesNotContain("OnMatchStartBtnClick", screen);
+    }
+
+    [Fact]
+    public void ReplaysOfWonGamesWhoseRunsMixColoursStackThemAndReachTheResults()
+    {
+        Play.NewWeek();
+        foreach (string league in new[] { "TimeAttack", "HighScore" })
+        {
+            Play.SignIn("1002");
+            Play.Do("click GameStartUI On" + league + "BtnClick");
+            Play.Do("click GameStartUI OnCoinMedalBtnClick");
+            string score = Play.Label(Play.Win(), "ResultScoreLabel").Replace(",", "");
+            Play.SaveMixedRunsReplay((RankType)System.Enum.Parse(typeof(RankType), league), int.Parse(score));
+
+            Play.SignIn("1001");
+            Play.Do("click GameStartUI On" + league + "BtnClick");
+            Play.Do("click " + Play.Row(Play.Do("click RankTabUI OnDailyTabClick"), "서연") + " OnReplayStart");
+            Play.Do("click SubMenuManager OnReplayStartBtnClick");
+            string screen = Play.Do("seconds 100");
+            Assert.Contains("stacks: KS x13 | KH x13 | KD x13 | KC x13\n", screen);
+            Assert.Contains("label ResultScoreLabel: ", screen);
+        }
     }
 }

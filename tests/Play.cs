@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -243,6 +244,59 @@ static class Play
             all.Append('\n').Append(screen);
         }
         return all.ToString();
+    }
+
+    /// <summary>
+    /// After a game won with Win, sends the server, as that game's replay, the record of a won game
+    /// whose four runs mix colours: the deal puts a king on column 0 and the other cards in the
+    /// stock and the columns in the order they are taken, each from the top; each move lays one on
+    /// column 0 and, but for an ace, reveals it there.
+    /// </summary>
+    public static void SaveMixedRunsReplay(RankType type, int score)
+    {
+        List<int> order = new List<int>();
+        for (int r = 0; r < 4; r++)
+        {
+            for (int n = 13; n >= 1; n--)
+            {
+                order.Add(((13 - n) % 2 == 0 ? r : new[] { 1, 0, 3, 2 }[r]) * 13 + n);
+            }
+        }
+        int[] deal = new int[52];
+        deal[51] = order[0];
+        for (int t = 1; t <= 24; t++)
+        {
+            deal[24 - t] = order[t];
+        }
+        int next = 25;
+        for (int c = 1; c < 7; c++)
+        {
+            for (int row = c; row >= 0; row--)
+            {
+                // Row r of the deal gives one card to each column from r on, from the stock's end.
+                int drawn = c - row;
+                for (int r = 0; r < row; r++)
+                {
+                    drawn += 7 - r;
+                }
+                deal[51 - drawn] = order[next++];
+            }
+        }
+        ReplayMode replay = ReplayMode.GetInstance();
+        replay.ResetReplay();
+        replay.dealerCardList.AddRange(deal);
+        foreach (int card in order.GetRange(1, 51))
+        {
+            replay.moveIndex.Add(card);
+            replay.arrivalDeckIndex.Add(1);
+            if (card % 13 != 1)
+            {
+                replay.moveIndex.Add(0);
+                replay.arrivalDeckIndex.Add(1);
+            }
+        }
+        RankManager.GetInstance().RequestReplaySave(type, score);
+        Do("show");
     }
 
     /// <summary>

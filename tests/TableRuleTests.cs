@@ -14,7 +14,7 @@ public class TableRuleTests
     }
 
     [Fact]
-    public void PlacementNeedsOneLowerAndInHighScoreAndReplayTheSameColour()
+    public void PlacementNeedsOneLowerAndInHighScoreTheSameColour()
     {
         UnityHost.Reset();
         GameMgr mgr = new GameObject("GameMgr").AddComponent<GameMgr>();
@@ -26,7 +26,7 @@ public class TableRuleTests
         foreach (GameType type in new[] { GameType.HighScore, GameType.Replay, GameType.TimeAttack, GameType.Mission })
         {
             mgr.gameType = type;
-            bool colourRule = type == GameType.HighScore || type == GameType.Replay;
+            bool colourRule = type == GameType.HighScore;
             Assert.False(world.IsWrongPlacement(eightH, nineH));
             Assert.Equal(colourRule, world.IsWrongPlacement(eightS, nineH));
             Assert.True(world.IsWrongPlacement(sevenS, nineH));
