@@ -19,7 +19,7 @@ public static class Example
     /// </summary>
     public const float SettleSeconds = 0.9f;
 
-    private const string Usage = "usage: intro [user-id [device-state-file]] | game highscore|timeattack [gold|silver|bronze|coin] | game mission [level]";
+    private const string Usage = "usage: intro [user-id [device-state-file]] | game highscore|timeattack | game mission [level]";
 
     private static readonly FieldInfo arrowLineField = typeof(GameWorld).GetField("arrowLine", BindingFlags.NonPublic | BindingFlags.Instance);
     private static int errorsShown;
@@ -56,9 +56,9 @@ public static class Example
 
     /// <summary>
     /// Starts the player: "game MODE" loads the game scene with GameMgr holding that mode, as
-    /// pressing Play on the game scene in the editor does. A medal (the lobby's choice, which sets
-    /// the stars) may follow HighScore and TimeAttack; a mission level (PlayerPrefs PlayMission)
-    /// may follow Mission. The opening deal is run to its end. "intro [user-id [device-state-file]]"
+    /// pressing Play on the game scene in the editor does, with no medal chosen (stars come only
+    /// from a medal spent in the lobby or the in-game choice); a mission level (PlayerPrefs
+    /// PlayMission) may follow Mission. The opening deal is run to its end. "intro [user-id [device-state-file]]"
     /// starts at the intro scene instead, with the native side installed (Online.Start).
     /// </summary>
     public static void Start(string[] args)
@@ -116,10 +116,6 @@ public static class Example
             {
                 PlayerPrefs.SetInt("PlayMission", 1);
             }
-        }
-        else if (args.Length > 2)
-        {
-            MedalManager.GetInstance().GameSelectMedalType = (MedalType)Enum.Parse(typeof(MedalType), args[2], true);
         }
         // A player who never signed in has no level yet; the sign-in sets it from the server's
         // experience totals, which start at 0.

@@ -43,7 +43,7 @@ public class LastWeekIndicator : MonoBehaviour
 			this.extendBtnSprite.spriteName  = btnSpriteName[1];
 		}
 	
-		// Any type other than Yesterday is treated as weekly, so the parent must carry the
+		// Any type other than Daily is treated as weekly, so the parent must carry the
 		// matching grid component or the lookup yields null.
 		if (this.type == IndicatorType.Daily)
 		{

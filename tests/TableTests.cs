@@ -127,7 +127,7 @@ public class TableTests
     [Fact]
     public void UndoTakesBackAMoveARevealAndADealForAStarOr1500()
     {
-        Play.Start("game highscore bronze");
+        StartWithBronzeMedal();
         Play.Column(0, "9H");
         Play.Column(1, "(5C)", "8H");
         Play.Do("drag 1 1 0");
@@ -189,7 +189,7 @@ public class TableTests
     [Fact]
     public void HintShowsAMoveOrAFaceDownCardForAStarOr1500()
     {
-        Play.Start("game highscore bronze");
+        StartWithBronzeMedal();
         Play.Column(0, "9H");
         Play.Column(1, "8H");
         Play.Column(2, "KS");
@@ -352,6 +352,17 @@ public class TableTests
         Play.Do("drag 6 0 5");
         ReplayMode replay = ReplayMode.GetInstance();
         return new[] { new List<int>(replay.dealerCardList), new List<int>(replay.moveIndex), new List<int>(replay.arrivalDeckIndex) };
+    }
+
+    /// <summary>
+    /// A HighScore game started from the lobby with a bronze medal spent: one star.
+    /// </summary>
+    private static void StartWithBronzeMedal()
+    {
+        Play.SignIn("1001");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Play.Do("click GameStartUI OnBronzeMedalBtnClick");
+        Play.Do("seconds 3");
     }
 
     private static void StartMission2()

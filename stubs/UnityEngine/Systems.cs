@@ -45,7 +45,6 @@ namespace UnityEngine
     public static class Input
     {
         internal static bool buttonDown;
-        internal static bool buttonUp;
         internal static KeyCode keyDown;
 
         public static Vector3 mousePosition { get; internal set; }
@@ -53,11 +52,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && buttonDown;
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button == 0 && buttonUp;
         }
 
         public static bool GetKeyDown(KeyCode key)
@@ -228,11 +222,6 @@ namespace UnityEngine
         public static void LogWarning(object message)
         {
             UnityHost.Record("warning " + message);
-        }
-
-        public static void LogError(object message)
-        {
-            UnityHost.Error(message.ToString());
         }
     }
 

@@ -487,7 +487,6 @@ namespace UnityEngine
             }
 
             Input.buttonDown = false;
-            Input.buttonUp = false;
             Input.keyDown = KeyCode.None;
 
             if (pendingLevel != null)
@@ -541,7 +540,6 @@ namespace UnityEngine
             {
                 pendingRelease = false;
                 pointerPressed = false;
-                Input.buttonUp = true;
                 if (mouseTarget != null)
                 {
                     GameObject target = mouseTarget;
