@@ -3,9 +3,10 @@ using UnityEngine;
 /// <summary>
 /// Builds SS_Project_Login_Scene, the lobby, as its scene file would: the background with the mail
 /// badge, the game start, the four rank tabs (each a dragged panel holding its grid and the grid's
-/// row prefabs), the friend tabs with the friends who play, the invite list and the ticket count, the mailbox, the
-/// mission tabs, the shop and SubMenuManager's pop-ups. Pop-ups and hidden panels start inactive;
-/// widgets a panel shows one by one are its siblings, as showing a panel shows its children.
+/// row prefabs), the friend tabs with the friends who play, the invite list and the ticket count,
+/// the mailbox, the mission tabs, the shop and SubMenuManager's pop-ups. Pop-ups and hidden panels
+/// start inactive; widgets a panel shows one by one are its siblings, as showing a panel shows its
+/// children.
 /// Rows are clones of the prefabs here, named after them with "(Clone)".
 /// </summary>
 public static class LobbyScene
@@ -266,7 +267,7 @@ public static class LobbyScene
     }
 
     /// <summary>
-    /// A friend tab's grid: three rows of pictures to a line.
+    /// A friend tab's grid: three rows to a line.
     /// </summary>
     private static void FriendGrid(Component friends)
     {
@@ -308,7 +309,8 @@ public static class LobbyScene
         SceneParts.Button("PesterConfirmBtn", menus.pesterMenu.transform, "SubMenuManager", "OnPesterConfirmBtnClick");
         SceneParts.Button("PesterCloseBtn", menus.pesterMenu.transform, "SubMenuManager", "OnCloseBtnClick");
 
-        // The confirm asks the Kakao plug-in to send the invite; it answers KakaoManager.KakaoTicketInviteComplete.
+        // The confirm asks the Kakao plug-in to send the invite; it answers
+        // KakaoManager.KakaoTicketInviteComplete.
         menus.inviteMenu = SceneParts.Obj("InviteMenu", t, false);
         SceneParts.Label("InviteTitleLabel", menus.inviteMenu.transform, "친구 초대");
         menus.inviteNameLabel = SceneParts.Label("InviteNameLabel", menus.inviteMenu.transform);

@@ -58,8 +58,9 @@ public static class Example
     /// Starts the player: "game MODE" loads the game scene with GameMgr holding that mode, as
     /// pressing Play on the game scene in the editor does, with no medal chosen (stars come only
     /// from a medal spent in the lobby or the in-game choice); a mission level (PlayerPrefs
-    /// PlayMission) may follow Mission. The opening deal is run to its end. "intro [user-id [device-state-file]]"
-    /// starts at the intro scene instead, with the native side installed (Online.Start).
+    /// PlayMission) may follow Mission. The opening deal is run to its end.
+    /// "intro [user-id [device-state-file]]" starts at the intro scene instead, with the native
+    /// side installed (Online.Start).
     /// </summary>
     public static void Start(string[] args)
     {
