@@ -9,6 +9,8 @@ public class FriendTests
     [Fact]
     public void MedalRequestTakesTheRowsButtonReachesTheFriendsMailboxItsAcceptTheRequesterAndARepeatIsRefused()
     {
+        // A week skipped: last week's board holds only her game.
+        Play.NewWeek();
         Play.NewWeek();
         string score = null;
         foreach (int day in new[] { -7, -1 })

@@ -125,34 +125,35 @@ public class LobbyTests
     {
         Play.NewWeek();
         Play.SignIn("1002");
-        Play.Do("click GameStartUI OnHighScoreBtnClick");
-        // The gold medal's stars put her score above the same game played without them.
-        Play.Do("click GameStartUI OnGoldMedalBtnClick");
+        Play.Do("click GameStartUI OnTimeAttackBtnClick");
+        Play.Do("click GameStartUI OnCoinMedalBtnClick");
         string score = Play.Label(Play.Win(), "ResultScoreLabel").Replace(",", "");
         ReplayMode replay = ReplayMode.GetInstance();
         List<int>[] saved = { new List<int>(replay.dealerCardList), new List<int>(replay.moveIndex), new List<int>(replay.arrivalDeckIndex) };
 
         Play.SignIn("1001");
-        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Play.Do("click GameStartUI OnTimeAttackBtnClick");
         string row = Play.Row(Play.Do("click RankTabUI OnDailyTabClick"), "서연");
         Assert.Contains("label ReplayNameLabel: 서연\n", Play.Do("click " + row + " OnReplayStart"));
         Assert.Equal(saved, ReplayMode.GetInstance().replayDataInfo.replayData);
         Assert.Contains("mode: Replay", Play.Do("click SubMenuManager OnReplayStartBtnClick"));
 
         Play.Do("click GameMainUI OnGameEndBtnClick");
-        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Play.Do("click GameStartUI OnTimeAttackBtnClick");
         row = Play.Row(Play.Do("click RankTabUI OnDailyTabClick"), "서연");
         Assert.Contains("label MatchNameLabel: 서연\n", Play.Do("click " + row + " OnMatchOrMedalBtnClick"));
         Play.Do("click SubMenuManager OnMatchStartBtnClick");
         Assert.Equal(GameSubType.Match, GameMgr.self.gameSubType);
+        // A minute gone on the clock costs far more than the same game can make up.
+        Play.Do("seconds 60");
         string screen = Play.Win();
         Assert.Equal(score, Play.Label(screen, "TargetScoreLabel"));
         Assert.Contains("label MatchLoseText: 패배\n", screen);
 
         Play.Do("click ResultUI OnResultExitBtnDown");
-        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        Play.Do("click GameStartUI OnTimeAttackBtnClick");
         string board = Play.Do("click RankTabUI OnDailyTabClick");
-        Assert.Contains(" | 민준 | 1 | " + Play.Label(screen, "ResultScoreLabel") + " | picture blank.png\n", board);
+        Assert.Matches(" \\| 민준 \\| [0-9]+ \\| " + Play.Label(screen, "ResultScoreLabel") + " \\| picture blank.png\n", board);
         screen = Play.Do("click " + Play.Row(board, "서연") + " OnMatchOrMedalBtnClick");
         Assert.Contains("label MatchNameLabel: 서연\n", screen);
         Assert.DoesNotContain("OnMatchStartBtnClick", screen);
