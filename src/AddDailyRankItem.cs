@@ -213,7 +213,7 @@ public class AddDailyRankItem : MonoBehaviour {
                 }
                 else {
                     foreach (RankItem item in yesterDayleagueItemList[i]) {
-                        item.gameObject.SetActive(true);
+                        item.gameObject.SetActive(isMyType);
                     }
                 }
 

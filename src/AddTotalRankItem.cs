@@ -29,8 +29,8 @@ public class AddTotalRankItem : MonoBehaviour
 	float initItemYPos = -0.3142619f;
 	/// <summary>
 	/// viewIndex is the list index of the last rank currently bound to a row. It starts at 13
-	/// because 14 rows are built, covering ranks 1 to 14. Scrolling keeps it between 13 and 99, so
-	/// at most rank 100 is reached.
+	/// because 14 rows are built, covering ranks 1 to 14. Scrolling keeps it between 13 and 99, and
+	/// within the list, so at most rank 100 is reached.
 	/// </summary>
 	int viewIndex = 13;
 	/// <summary>
@@ -73,9 +73,9 @@ public class AddTotalRankItem : MonoBehaviour
             System.DateTime curDate = System.DateTime.Today;
             int weekOfDay = (int)curDate.DayOfWeek;
             // Gives the Sunday to Saturday week holding today. On a Wednesday (3) that is today
-            // minus 3 through today plus 3. On a Sunday (0) it is today minus 7 through yesterday.
-            System.DateTime sundayThisWeek = curDate.AddDays(weekOfDay == 0 ? -1 : 6 - weekOfDay);
-            System.DateTime sundayLastWeek = curDate.AddDays(weekOfDay == 0 ? -7 : 0 - weekOfDay);
+            // minus 3 through today plus 3. On a Sunday (0) it is today through today plus 6.
+            System.DateTime sundayThisWeek = curDate.AddDays(6 - weekOfDay);
+            System.DateTime sundayLastWeek = curDate.AddDays(0 - weekOfDay);
             sb.Remove(0, sb.Length);
             sb.AppendFormat("{0}월 {1}일 - {2}월 {3}일", sundayLastWeek.Month, sundayLastWeek.Day, sundayThisWeek.Month, sundayThisWeek.Day);
 
@@ -244,8 +244,8 @@ public class AddTotalRankItem : MonoBehaviour
 				moveIndex++;
 
 				// Recycling starts only after the sixth threshold, at 110 * 5 = 550. The top small
-				// row is then moved below the last one and bound to the next rank.
-				if(moveIndex > 5)
+				// row is then moved below the last one and bound to the next rank, if the list has one.
+				if(moveIndex > 5 && viewIndex + 1 < RankManager.GetInstance().totalRankList[(int)curLeagueType].Count)
 				{
 					TotalRankItem moveObj = leagueItemList[(int)curLeagueType][0];
 					int leagueItemCount = leagueItemList[(int)curLeagueType].Count - 1;
@@ -277,7 +277,7 @@ public class AddTotalRankItem : MonoBehaviour
 			// 600, and each later step adds 75.
 			if (-parentPanel.clipRange.y >= bigHeightMaxSize + (itemSmallHeight * (moveIndex - 4)))
 			{
-				if(viewIndex >= 99)
+				if(viewIndex >= 99 || viewIndex + 1 >= RankManager.GetInstance().totalRankList[(int)curLeagueType].Count)
 				{
 					return;
 				}

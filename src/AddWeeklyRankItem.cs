@@ -52,8 +52,8 @@ public class AddWeeklyRankItem : MonoBehaviour
                 // Same Sunday to Saturday range as the current week, shifted back seven days.
                 System.DateTime curDate = System.DateTime.Today.AddDays(-7);
                 int weekOfDay = (int)curDate.DayOfWeek;
-                System.DateTime sundayThisWeek = curDate.AddDays(weekOfDay == 0 ? -1 : 6 - weekOfDay);
-                System.DateTime sundayLastWeek = curDate.AddDays(weekOfDay == 0 ? -7 : 0 - weekOfDay);
+                System.DateTime sundayThisWeek = curDate.AddDays(6 - weekOfDay);
+                System.DateTime sundayLastWeek = curDate.AddDays(0 - weekOfDay);
 
                 sb.Remove(0, sb.Length);
                 sb.AppendFormat("{0}월 {1}일 - {2}월 {3}일", sundayLastWeek.Month, sundayLastWeek.Day, sundayThisWeek.Month, sundayThisWeek.Day);
@@ -120,8 +120,8 @@ public class AddWeeklyRankItem : MonoBehaviour
 
             int weekOfDay2 = (int)System.DateTime.Today.DayOfWeek;
             // Counts down to the coming Sunday at midnight. On a Wednesday that is today plus 4
-            // days.
-            System.DateTime sunday = System.DateTime.Today.AddDays(weekOfDay2 == 0 ? 0 : 7 - weekOfDay2);
+            // days, on a Sunday today plus 7.
+            System.DateTime sunday = System.DateTime.Today.AddDays(7 - weekOfDay2);
             System.TimeSpan resultTime = sunday - System.DateTime.Now;
 
             now.InitItem(IndicatorType.Weekly, false, "이번주", GetOddTimeString(resultTime));
@@ -248,7 +248,7 @@ public class AddWeeklyRankItem : MonoBehaviour
                 {
                     foreach (RankItem subItem in lastWeekleagueItemList[leagueIndex])
                     {
-                        subItem.gameObject.SetActive(true);
+                        subItem.gameObject.SetActive(isActive);
                     }
                 }
 

@@ -14,12 +14,14 @@ public class FriendItem : MonoBehaviour
 	
 	private string friendUID;
 	private string profile_image_url;
+	private bool isMessageBlocked;
 	
 	public void InitItem(KakaoUserInfo userInfo)
 	{
 		
 		friendUID = userInfo.user_id;
 		userNameLabel.text = userInfo.nickname;
+		isMessageBlocked = userInfo.isKakaoMessageBlocked;
 	
 		if(userInfo.isKakaoMessageBlocked)
 		{
@@ -60,7 +62,7 @@ public class FriendItem : MonoBehaviour
 	{
 		NGUITools.SetActive(userNameLabel.gameObject, isCulling);
 		NGUITools.SetActive(profileTexture.gameObject, isCulling);
-		// Culling turns the invite button back on even for friends who block messages.
-		NGUITools.SetActive(inviteBtn.gameObject, isCulling);
+		// Friends who block messages keep their invite button hidden.
+		NGUITools.SetActive(inviteBtn.gameObject, isCulling && !isMessageBlocked);
 	}
 }

@@ -80,6 +80,7 @@ public class MedalManager : MonoBehaviour
 		{
 			RemainTimeSecond = remainSecond;
 			isRemainTime = false;
+			StopAllCoroutines();
 			return;
 		}
 		
@@ -321,7 +322,7 @@ public class MedalManager : MonoBehaviour
 		{
 			DateTime yesterDay = DateTime.Today.AddDays( -1 );
 			
-			termValue = yesterDay.Day;
+			termValue = yesterDay.Year * 10000 + yesterDay.Month * 100 + yesterDay.Day;
 			termString = "day";
 		}
 		else if(termType == RankTermType.LastWeek )

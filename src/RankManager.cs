@@ -415,10 +415,11 @@ public class RankManager : MonoBehaviour
 	bool isVersionPopupStandBy;
 #pragma warning restore
 	/// <summary>
-	/// Compares dotted versions part by part, checking only the first three parts. A higher server
-	/// major or minor number forces an update, and a higher patch number only advises one. For
-	/// example, server 1.3.0 against client 1.2.9 forces an update, and 1.2.5 against 1.2.4 advises
-	/// one. Both strings need at least three numeric parts, or parsing throws.
+	/// Compares dotted versions part by part, checking only the first three parts; a part counts
+	/// only when the parts before it are equal. A higher server major or minor number forces an
+	/// update, and a higher patch number only advises one. For example, server 1.3.0 against client
+	/// 1.2.9 forces an update, 1.2.5 against 1.2.4 advises one, and 0.9.0 against 1.0.0 neither.
+	/// Both strings need at least three numeric parts, or parsing throws.
 	/// </summary>
 	ServerErrorType CheckClientVersion(ClientEnum.OS osType, string version)
 	{
@@ -438,11 +439,11 @@ public class RankManager : MonoBehaviour
 		{
 			return ServerErrorType.VersionUpdateError;
 		}
-		else if (int.Parse(versionSep[1]) > int.Parse(mySep[1]))
+		else if (int.Parse(versionSep[0]) == int.Parse(mySep[0]) && int.Parse(versionSep[1]) > int.Parse(mySep[1]))
 		{
 			return ServerErrorType.VersionUpdateError;
 		}
-		else if (int.Parse(versionSep[2]) > int.Parse(mySep[2]))
+		else if (int.Parse(versionSep[0]) == int.Parse(mySep[0]) && int.Parse(versionSep[1]) == int.Parse(mySep[1]) && int.Parse(versionSep[2]) > int.Parse(mySep[2]))
 		{
 			return ServerErrorType.VersionUpdateAdviceError;
 		}
@@ -451,11 +452,12 @@ public class RankManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Appends the pending medal requests from friends to userInfo.medalReqList. The idx value is
-	/// kept so that a later accept can name the request.
+	/// Fills userInfo.medalReqList afresh with the pending medal requests from friends. The idx
+	/// value is kept so that a later accept can name the request.
 	/// </summary>
 	void ParseMedalRequestList(List<MedalRequest> jData)
 	{
+		ConnectionInfo.GetInstance().userInfo.medalReqList.Clear();
 		for (int index = 0; index < jData.Count; ++index)
 		{
 			MedalRequestInfo obj = new MedalRequestInfo();
@@ -470,10 +472,12 @@ public class RankManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Appends medals received from friends. Only the sender, medal type and quantity are kept.
+	/// Fills the list of medals received from friends afresh. Only the sender, medal type and
+	/// quantity are kept.
 	/// </summary>
 	void ParseMedalReceivedList(List<MedalReceive> jData)
 	{
+		ConnectionInfo.GetInstance().userInfo.medalReceiveList.Clear();
 		for (int index = 0; index < jData.Count; ++index)
 		{
 			MedalRequestInfo obj = new MedalRequestInfo();
@@ -543,6 +547,10 @@ public class RankManager : MonoBehaviour
 		// Ranks must be parsed before index 3, because the limits are written into the yesterday
 		// and last-week lists.
 		client.ExecuteAsync(request, delegate(IRestResponse response) {
+			if (response.ErrorException != null)
+			{
+				return;
+			}
     		FriendRankList[] json = JsonReader.Deserialize<FriendRankList[]>(response.Content);
 			
     		ParseFriendRank(RankType.TimeAttack, ref json[0]);
@@ -618,6 +626,10 @@ public class RankManager : MonoBehaviour
 	/// </summary>
 	void ParseFriendMedalPesterCheck(ref FriendRankList jData)
 	{
+		clearGameCountList[0].Clear();
+		clearGameCountList[1].Clear();
+		totalScoreList[0].Clear();
+		totalScoreList[1].Clear();
 		jData.friend_assets.ForEach(delegate(FriendAsset obj) {
 			if (obj.request_deny == "1")
 			{
@@ -908,6 +920,7 @@ public class RankManager : MonoBehaviour
 			{
 				// SS 연결에 대한 예외 처리
 				responseType = ResponseType.RT_ERROR;
+				return;
 			}
 
 			ResponsePlayerScoreRecord json = JsonReader.Deserialize<ResponsePlayerScoreRecord>(response.Content);
@@ -982,6 +995,10 @@ public class RankManager : MonoBehaviour
 		RestRequest request = new RestRequest(string.Format("SS/rest/score/{0}", localUserInfo.user_id), Method.GET);
 		request.AddHeader("Accept", "application/json");
 		client.ExecuteAsync(request, delegate(IRestResponse response) {
+			if (response.ErrorException != null)
+			{
+				return;
+			}
 			ResponsePlayerScore json = JsonReader.Deserialize<ResponsePlayerScore>(response.Content);
 			
 			GetPlayScore(ref playerRank[(int)RankType.TimeAttack], json.timeattack, (int)RankType.TimeAttack);
@@ -1119,6 +1136,10 @@ public class RankManager : MonoBehaviour
 		RestRequest request = new RestRequest(string.Format("SS/rest/score/v2/wholetopscore/"), Method.GET);
 		request.AddHeader("Accept", "application/json");
 		client.ExecuteAsync(request, delegate(IRestResponse response) {
+			if (response.ErrorException != null)
+			{
+				return;
+			}
 			ResponseTotalRank[] json = JsonReader.Deserialize<ResponseTotalRank[]>(response.Content);
 			ParseTotalRank(RankType.TimeAttack, json[0]);
 			ParseTotalRank(RankType.HighScore, json[1]);
@@ -1261,6 +1282,11 @@ public class RankManager : MonoBehaviour
 		RestRequest request = new RestRequest(string.Format("/SS/rest/account/inquiry/vs/{0}/{1}/{2}/{3}", ConnectionInfo.GetInstance().userInfo.otp, RankName[(int)rankType], uid, score), Method.GET);
 		request.AddHeader("Accept", "application/json");
 		client.ExecuteAsync(request, delegate(IRestResponse response) {
+			if (response.ErrorException != null)
+			{
+				MatchErrorCode = 0; // 에러
+				return;
+			}
 			MatchInQuiryObject json = JsonReader.Deserialize<MatchInQuiryObject>(response.Content);
 			if (json.result == "SUCCESS")
 			{
@@ -1482,7 +1508,7 @@ public class RankManager : MonoBehaviour
 				}
 				else if (json.result == "ERROR_OCCURED")
 				{
-					
+					MedalPesterErrorCode = 0;
 				}
 			}
 		});

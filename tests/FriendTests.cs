@@ -41,6 +41,10 @@ public class FriendTests
 
         screen = Play.SignIn("1002");
         Assert.Contains("label MailInfoCountLabel: 1\n", screen);
+        // Signed in again in the same run, the request is still listed once.
+        Play.Do("click KakaoManager KakaoLogOutComplete");
+        Play.Do("seconds 3");
+        Assert.Contains("label MailInfoCountLabel: 1\n", screen = Play.Do("click IntroMode OnKakaoLoginBtnClick"));
         Assert.Contains("row MailItem(Clone)#1: 민준 | ", screen);
         Assert.Contains("label EmptyMailLabel:", Play.Do("click MailItem(Clone)#1 OnAcceptBtnClick"));
 
@@ -77,6 +81,9 @@ public class FriendTests
         string screen;
         Assert.Contains(" | 지호 | ", screen = Play.Do("click RankTabUI OnDailyTabClick"));
         Assert.Contains(" | " + score + " | picture blank.png\n", screen);
+        // Asked all the same, the server's refusal shows as an error.
+        Play.Do("click SubMenuManager OpenPesterMenu YesterDay 1003 지호 1");
+        Assert.Contains("label ErrorMsgLabel: 일시적인 오류가 발생했습니다. 잠시 후 다시 시도해 주세요.\n", Play.Do("click SubMenuManager OnPesterConfirmBtnClick"));
     }
 
     [Fact]
@@ -90,6 +97,11 @@ public class FriendTests
         string screen = Play.Do("click FriendTabUI OnFriendInviteTabClick");
         Assert.Contains("row FriendItem(Clone)#1: 하은 | picture blank.png | [OnInviteBtnClick]\n", screen);
         Assert.Contains("row FriendItem(Clone)#2: 도윤 | picture blank.png\n", screen);
+        // Scrolled out of view and back, 도윤's row still has no invite button.
+        FriendItem blocked = Online.Find("FriendItem(Clone)#2").GetComponent<FriendItem>();
+        blocked.SetCulling(false);
+        blocked.SetCulling(true);
+        Assert.Contains("row FriendItem(Clone)#2: 도윤 | picture blank.png\n", Play.Do("show"));
 
         Assert.Contains("label InviteNameLabel: 하은\n", Play.Do("click FriendItem(Clone)#1 OnInviteBtnClick"));
         Assert.Contains("label TicketInviteLabel:", Play.Do("click SubMenuManager OnInviteConfirmBtnClick"));

@@ -43,6 +43,9 @@ public class IntroTests
         Assert.DoesNotContain("ClauseCheckBox", screen);
         Assert.Contains("IntroMode OnKakaoLoginBtnClick", screen);
         Assert.Contains("lobby: ", Play.Do("click IntroMode OnKakaoLoginBtnClick"));
+        // The friends' totals that the player's friend ranks count are loaded afresh: 서연 and 지호.
+        Assert.Equal(2, RankManager.GetInstance().totalScoreList[0].Count);
+        Assert.Equal(2, RankManager.GetInstance().clearGameCountList[1].Count);
 
         Play.Start("intro 1001 " + device);
         screen = Play.Do("seconds 3");
@@ -94,6 +97,10 @@ public class IntroTests
             Assert.Contains("label GameAdviceDescLabel: 새로운 업데이트 버전이 있습니다.", screen);
             Assert.Contains("label UpdateLogLabel: 친구 목록을 로딩중...\n", Play.Do("seconds 3"));
             Assert.Contains("lobby: ", Play.Do("click GameAdvicePanel OnErrorConfirmBtnClick"));
+
+            // An older server with a higher minor number asks for nothing.
+            GameServer.Version = "0.9.0";
+            Assert.Contains("lobby: ", Play.SignIn("1001"));
         }
         finally
         {

@@ -36,6 +36,29 @@ public class LobbyTests
     }
 
     [Fact]
+    public void TotalRankScrollsToTheEndOfAListShorterThanAHundred()
+    {
+        Play.SignIn("1001");
+        Play.Do("click GameStartUI OnHighScoreBtnClick");
+        foreach (int count in new[] { 14, 15 })
+        {
+            List<TotalRankObject> list = RankManager.GetInstance().totalRankList[(int)RankType.HighScore];
+            list.Clear();
+            for (int i = 0; i < count; i++)
+            {
+                list.Add(new TotalRankObject { uid = "9" + i, name = "n" + i, score = (10000 - i).ToString(), lv = "1" });
+            }
+            Play.Do("click RankTabUI OnTotalTabClick");
+            AddTotalRankItem total = Play.Get<AddTotalRankItem>("AddTotalRankItem");
+            Vector4 clip = total.parentPanel.clipRange;
+            total.parentPanel.clipRange = new Vector4(clip.x, -3000f, clip.z, clip.w);
+            string screen = Play.Do("frames 30");
+            Assert.DoesNotContain("error: ", screen);
+            Assert.Contains(": " + count + " | n" + (count - 1) + " | ", screen);
+        }
+    }
+
+    [Fact]
     public void HighScoreGameSpendsItsMedalAndEndsWithRankPopupsANamedTotalRankAndItsSubmission()
     {
         Play.NewWeek();

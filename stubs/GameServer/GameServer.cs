@@ -621,7 +621,7 @@ public class GameServer : IDisposable
         Account friend;
         if (accounts.TryGetValue(target, out friend) && friend.Deny)
         {
-            return Fail("ILLEGAL_ACCESS", "친구가 메달 조르기를 거부했습니다.");
+            return Fail("ERROR_OCCURED", "친구가 메달 조르기를 거부했습니다.");
         }
         DateTime today = Clock().Date;
         DateTime from = cycle == "day" ? today : today.AddDays(-(int)today.DayOfWeek);
