@@ -2032,11 +2032,12 @@ public class GameWorld : MonoBehaviour {
     }
 
     /// <summary>
-    /// Hides or shows every row's top card. Every row must have a card.
+    /// Hides or shows every row's top card. An empty row is passed over.
     /// </summary>
     public void SettingGamePause(bool isPause){
         foreach(Deck _deck in rowDecks){
-            _deck.TopCard.Visible = !isPause;
+            if(_deck.TopCard != null)
+                _deck.TopCard.Visible = !isPause;
         }
     }
 

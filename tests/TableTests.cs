@@ -278,6 +278,18 @@ public class TableTests
     }
 
     [Fact]
+    public void PauseHidesTheTopCardsAndPassesOverAnEmptyColumn()
+    {
+        Play.Start("game highscore");
+        Play.Column(2);
+
+        Play.World.SettingGamePause(true);
+        Assert.Contains("c0: (", Play.Do("show"));
+        Play.World.SettingGamePause(false);
+        Assert.DoesNotContain("c0: (", Play.Do("show"));
+    }
+
+    [Fact]
     public void LeagueRulesPageThroughTheModesRules()
     {
         Play.Start("game highscore");
