@@ -236,7 +236,7 @@ public class ExpManager : MonoBehaviour
 		int addLevel = 0;		
 		int remainExp = addExp;
 		
-		while( exp[level - 1 ] <= totalExp + remainExp )
+		while( level < MaxLevel && exp[level - 1 ] <= totalExp + remainExp )
 		{
 			remainExp -= ( exp[level - 1 ] - totalExp );
 			totalExp = 0;

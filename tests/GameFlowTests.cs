@@ -49,6 +49,19 @@ public class GameFlowTests
     }
 
     [Fact]
+    public void LevelsGainedStopAtTheLastLevel()
+    {
+        Play.Start("game highscore");
+        ExpManager exp = ExpManager.GetInstance();
+        PlayerPrefs.SetInt("HS_Level", 99);
+
+        Assert.Equal(1, exp.GetAddLevel(1000000000));
+        exp.SetLevelUp(1000000000);
+        Assert.Equal(100, exp.GetLevel());
+        Assert.Equal(0, exp.GetAddLevel(0));
+    }
+
+    [Fact]
     public void NewGameAndRetryShowTheNoMedalMenuWithoutMedals()
     {
         Play.Start("game highscore");
