@@ -239,13 +239,11 @@ public class ReplayMode : MonoBehaviour
 
 	public void LoadMatchData(RankType type, string uid, int score)
 	{
-        // Clears the current replay's lists in place. Lists shared through SaveReplayData are
-        // emptied too.
+        // The current replay is dropped for an empty one, so a replay kept in replayDataList or
+        // lists handed to SaveReplayData keep their data.
         if (replayDataInfo != null)
         {
-            ClearList(ref replayDataInfo.replayData[0]);
-            ClearList(ref replayDataInfo.replayData[1]);
-            ClearList(ref replayDataInfo.replayData[2]);
+            replayDataInfo = new ReplayDataInfo();
         }
 
         matchRankType = type;

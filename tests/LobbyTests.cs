@@ -183,6 +183,21 @@ public class LobbyTests
     }
 
     [Fact]
+    public void KeptReplayStillHoldsItsMovesAfterAMatchIsAsked()
+    {
+        Play.Start("game highscore");
+        ReplayMode replay = ReplayMode.GetInstance();
+        ReplayDataInfo kept = new ReplayDataInfo { uid = "1002", score = "300" };
+        kept.replayData = new[] { new List<int> { 7 }, new List<int> { 0 }, new List<int> { 5 } };
+        replay.replayDataList.Add(kept);
+
+        replay.LoadReplayData(RankType.HighScore, "1002", 300);
+        replay.LoadMatchData(RankType.HighScore, "1002", 300);
+        replay.LoadReplayData(RankType.HighScore, "1002", 300);
+        Assert.Equal(new[] { 0 }, replay.replayDataInfo.replayData[1]);
+    }
+
+    [Fact]
     public void ReplaysOfWonGamesWhoseRunsMixColoursStackThemAndReachTheResults()
     {
         Play.NewWeek();
