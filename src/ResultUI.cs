@@ -91,6 +91,8 @@ public class ResultUI : MonoBehaviour
     public GameWorld gameWorld = null;
 
     ResultState resultState = ResultState.None;
+    // The state whose coroutine NextState started last.
+    ResultState runningState = ResultState.None;
 
     bool isLevelUp = false;
 
@@ -212,6 +214,7 @@ public class ResultUI : MonoBehaviour
         // "State" must exist as a non-public instance coroutine. Renaming an enum member or its
         // method without the other leaves GetMethod returning null and the Invoke call throws.
         string methodName = State.ToString() + "State";
+        runningState = State;
         MethodInfo nextStateMethod = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.NonPublic);
         StartCoroutine((IEnumerator)nextStateMethod.Invoke(this, null));
     }
@@ -1109,8 +1112,9 @@ public class ResultUI : MonoBehaviour
     {
         // Skipping only advances the state by one, and only before Exp. Each state coroutine polls
         // State and, once it changes, stops iTween, snaps the label to the final value and moves
-        // on. So a skip ends the current animation early. It does not jump straight to the end.
-        if (State < ResultState.Exp)
+        // on. So a skip ends the current animation early. It does not jump straight to the end,
+        // and does nothing once a tween's end has already moved State past the running state.
+        if (State < ResultState.Exp && State == runningState)
         {
             // This depends on the enum order matching the flow: Score, RemainTurnOrTime, AddScore,
             // AddLvScore, RemainStarScore, RemainJokerCard, Exp. Reordering the members changes

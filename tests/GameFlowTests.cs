@@ -49,6 +49,29 @@ public class GameFlowTests
     }
 
     [Fact]
+    public void SkipTappedInTheFrameATweenEndsLeavesNoBonusOut()
+    {
+        Play.Start("game highscore");
+        Play.Column(0, Play.Run('S', 13, 1));
+        Play.Column(1, Play.Run('H', 13, 1));
+        Play.Column(2, Play.Run('D', 13, 1));
+        Play.Column(3, Play.Run('C', 13, 2));
+        Play.Column(4, "AC");
+        Play.Do("drag 4 0 3");
+        ResultUI result = Play.World.uiManager.resultUI;
+        while (result.State != ResultUI.ResultState.RemainTurnOrTime && Time.time < 10f)
+        {
+            UnityHost.Step(1);
+        }
+
+        // The turn tween ends, its callback moving on to the turn bonus, and skip is tapped.
+        result.gameObject.SendMessage("CompleteRemainTween");
+        Play.Do("click ResultUI OnResultEventSkip");
+        string screen = Play.Do("seconds 12");
+        Assert.Equal(global::Score.self.GetScore().ToString("n0"), Play.Label(screen, "ResultScoreLabel"));
+    }
+
+    [Fact]
     public void LevelsGainedStopAtTheLastLevel()
     {
         Play.Start("game highscore");
