@@ -19,6 +19,7 @@ public class TimeUI : MonoBehaviour
 	{
 		isReset = false;
 		isLoop  = true;
+		StopAllCoroutines();
 		StartCoroutine(OnGameTime());
 	}
 
@@ -71,6 +72,7 @@ public class TimeUI : MonoBehaviour
 	public void MissionTimeReset()
 	{
 		isLoop  = false;
+		StopAllCoroutines();
 		
 		InitTimeCount();
 	}
@@ -78,11 +80,13 @@ public class TimeUI : MonoBehaviour
 	public void ExitGameTime()
 	{
 		isLoop = false;
+		StopAllCoroutines();
 	}
 
 	public void ResumeGameTime()
 	{
 		isLoop = true;
+		StopAllCoroutines();
 		StartCoroutine(OnGameTime());
 	}
 

@@ -140,6 +140,18 @@ public class GameFlowTests
     }
 
     [Fact]
+    public void NewMissionGamesClockRunsAloneAtItsPace()
+    {
+        Play.Start("game mission");
+        Play.Do("click MissionExplainUI OnMissionStartBtnDown");
+        Play.Do("seconds 5");
+        Play.Do("click GameMainUI OnGameMenuBtnClick");
+        Play.Do("click GameMenuUI OnNewGameBtnClick");
+
+        Assert.Contains("time: 00:10\n", Play.Do("seconds 10"));
+    }
+
+    [Fact]
     public void MissionShowsItsGoalsPlaysToItsResultAndGoesOnToTheNext()
     {
         string screen = Play.Start("game mission");
