@@ -143,23 +143,23 @@ public class Mission : MonoBehaviour
             }
         }
 
-        // When only some suits are required, the loop stops at the first one not yet built. If no
-        // suit is required, the result is met.
+        // When only some suits are required, the loop stops at the first one not yet built; when
+        // all four are, at the first one built. If no suit is required, the result is met.
         for(int index = 0; index < 4; index++) {
             //noSuitMatch 검사 할필요없이 suitMatch[4]에 true로 표시되어있는 곳과 일치한다면 성공
             if(suitMatch[index] == true) {
                 if(MissionManager.Instance.GetSuitBuild(index) == true) {
                     if(bAllSuitMatch == true) {
-                        break;
+                        return true;
                     }
                 }
-                else {
+                else if(bAllSuitMatch == false) {
                     return false;
                 }
             }
         }
 
-        return true;
+        return bAllSuitMatch == false;
     }
 
     public int GetSubMissionSuccessCount(int score, int turn, int time)
@@ -218,8 +218,9 @@ public class Mission : MonoBehaviour
                 }
             }
 
-            // bClear starts true, so if no suit is required, this star is still earned.
-            bool bClear = true;
+            // bClear starts true when only some suits are required, so if no suit is required,
+            // this star is still earned; when all four are, it starts false until one is built.
+            bool bClear = bAllSuitMatch == false;
             for (int index = 0; index < 4; index++)
             {
                 //noSuitMatch 검사 할필요없이 suitMatch[4]에 true로 표시되어있는 곳과 일치한다면 성공
@@ -307,7 +308,7 @@ public class Mission : MonoBehaviour
                 }
             }
 
-            bool bClear = true;
+            bool bClear = bAllSuitMatch == false;
             for (int index = 0; index < 4; index++)
             {
                 //noSuitMatch 검사 할필요없이 suitMatch[4]에 true로 표시되어있는 곳과 일치한다면 성공

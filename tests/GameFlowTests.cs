@@ -140,6 +140,32 @@ public class GameFlowTests
     }
 
     [Fact]
+    public void GoalsOfAnySuitBuildAreMetByALaterSuitsBuildAndNotWithoutOne()
+    {
+        Play.Start("game mission 2");
+        Play.Do("click MissionExplainUI OnMissionStartBtnDown");
+        Play.Do("seconds 2");
+        Mission mission = MissionManager.Instance.Mission;
+        mission.suitMatch = mission.twoStarsuitMatch = mission.threeStarsuitMatch = new[] { true, true, true, true };
+        mission.twoStarRule = mission.threeStarRule = SubMissionRule.MATCH_SUIT;
+        Assert.False(MissionManager.Instance.EnableMissionFail(0, 0, 0));
+        Assert.Equal(0, MissionManager.Instance.EnableSubMission(0, 0, 0));
+
+        // Spades and clubs make colour builds; only hearts make a suit build.
+        Play.Column(0, Play.Run('H', 13, 2));
+        Play.Column(1, "AH");
+        Play.Column(2, "KS", "QC", "JS", "TC", "9S", "8C", "7S", "6C", "5S", "4C", "3S", "2C");
+        Play.Column(3, "AS");
+        Play.Column(4, "KC", "QS", "JC", "TS", "9C", "8S", "7C", "6S", "5C", "4S", "3C", "2S");
+        Play.Column(5, "AC");
+        Play.Do("drag 3 0 2");
+        Play.Do("drag 5 0 4");
+        Play.Do("drag 1 0 0");
+        Assert.Contains("label MissionSuccessText: 미션 성공\n", Play.Do("seconds 3"));
+        Assert.Equal(2, MissionManager.Instance.EnableSubMission(0, 0, 0));
+    }
+
+    [Fact]
     public void NewMissionGamesClockRunsAloneAtItsPace()
     {
         Play.Start("game mission");
