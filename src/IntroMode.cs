@@ -26,7 +26,7 @@ public class IntroMode : MonoBehaviour
 		Application.targetFrameRate = 60;
 	}
 
-	void FixedUpdate()
+	void Update()
 	{
 		UpdateInput();
 	}

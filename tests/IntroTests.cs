@@ -116,7 +116,10 @@ public class IntroTests
         Play.Do("seconds 3");
         Assert.Contains("label GameEndLabel: 게임을 종료하시겠습니까?\n", Play.Do("key escape"));
         Assert.DoesNotContain("GameEndLabel", Play.Do("click GameEndUI OnCancelBtnClick"));
-        Play.Do("key escape");
+        // A frame that runs no fixed step (here with time stopped) still sees the key.
+        Time.timeScale = 0f;
+        Assert.Contains("label GameEndLabel: ", Play.Do("key escape"));
+        Time.timeScale = 1f;
         Play.Do("click GameEndUI OnConfirmBtnClick");
         Assert.True(UnityHost.QuitRequested);
     }
