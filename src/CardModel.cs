@@ -694,7 +694,7 @@ public class CardModel : MonoBehaviour
             yield return null;
         }
 
-        NextState();
+        // The State setter has already started the next state's coroutine.
     }
 
     IEnumerator DragMoveState()
@@ -708,7 +708,7 @@ public class CardModel : MonoBehaviour
             yield return null;
         }
 
-        NextState();
+        // The State setter has already started the next state's coroutine.
     }
 
     IEnumerator MistakeDragState()
@@ -732,7 +732,7 @@ public class CardModel : MonoBehaviour
             yield return null;
         }
 
-        NextState();
+        // The State setter has already started the next state's coroutine.
     }
 
     IEnumerator StackMoveState()

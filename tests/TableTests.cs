@@ -97,6 +97,29 @@ public class TableTests
     }
 
     [Fact]
+    public void ReleasedCardGlidesBackOverItsWholeTime()
+    {
+        Play.Start("game highscore");
+        // 5C may be dragged; 9H, under a card that doesn't go on it, only wobbles.
+        Play.Column(0, "9H", "5C");
+        foreach (string name in new[] { "5C", "9H" })
+        {
+            Transform card = Play.World.GetCardShape(Play.Find(name)).transform;
+            Vector3 spot = card.position;
+            UnityHost.PointerDown(Camera.main.WorldToScreenPoint(spot + new Vector3(0f, 0f, -0.3f)));
+            UnityHost.Step(1);
+            UnityHost.PointerMove(Camera.main.WorldToScreenPoint(spot + new Vector3(0.5f, 0f, -0.3f)));
+            UnityHost.Step(5);
+            UnityHost.PointerUp();
+            // The glide back takes 0.2 s: 7 frames in, the card is still on its way.
+            UnityHost.Step(7);
+            Assert.NotEqual(spot, card.position);
+            UnityHost.Step(6);
+            Assert.Equal(spot, card.position);
+        }
+    }
+
+    [Fact]
     public void KingToAceRunGoesToAStackWithItsScore()
     {
         Play.Start("game highscore");
