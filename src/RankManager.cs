@@ -1158,7 +1158,6 @@ public class RankManager : MonoBehaviour
 		}
 		totalRankList[(int)rankType].Clear();
 		
-		int rankIndex = rankType == RankType.TimeAttack ? 0 : 1;
 		for (int index = 0; index < jData.total.Count; ++index)
 		{
 			TotalRankObject obj = new TotalRankObject();
