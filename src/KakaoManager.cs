@@ -183,16 +183,16 @@ public class KakaoManager : MonoBehaviour
 		
 		friendList.Clear();
 		
-		KakaoUserInfoJson[] tempUserInfo = JsonReader.Deserialize<KakaoUserInfoJson[]>(strJava);
+		KakaoUserInfoJson[] friendInfoList = JsonReader.Deserialize<KakaoUserInfoJson[]>(strJava);
 		
-		for(int i=0 ; i<tempUserInfo.Length ; i++)
+		for(int i=0 ; i<friendInfoList.Length ; i++)
 		{
 			KakaoUserInfo info = new KakaoUserInfo();
-			info.user_id           = tempUserInfo[i].user_id;
-			info.nickname          = tempUserInfo[i].nickname;
-			info.profile_image_url = tempUserInfo[i].profile_image_url;
-			info.hashed_talk_user_id = tempUserInfo[i].hashed_talk_user_id;
-			info.isKakaoMessageBlocked = (tempUserInfo[i].message_blocked.ToString() == "True") ? true : false;
+			info.user_id           = friendInfoList[i].user_id;
+			info.nickname          = friendInfoList[i].nickname;
+			info.profile_image_url = friendInfoList[i].profile_image_url;
+			info.hashed_talk_user_id = friendInfoList[i].hashed_talk_user_id;
+			info.isKakaoMessageBlocked = (friendInfoList[i].message_blocked.ToString() == "True") ? true : false;
 			
 			friendList.Add(info);
 		}
