@@ -6,7 +6,7 @@ using System.Text;
 public class MedalManager : MonoBehaviour 
 {
 	public MedalType GameSelectMedalType = MedalType.Count;
-	public int[] Medal = new int[6];
+	public int[] Medal = new int[(int)MedalType.Count];
 	
 	public int RemainTimeSecond;
 	public int StaticRemainTime = 20 * 60;
@@ -49,26 +49,26 @@ public class MedalManager : MonoBehaviour
 	// Medal 정보 저장
 	public void InitMedalWithJewel(int gold, int silver, int bronze, int coin, int jewel)
 	{
-		Medal[0] = gold;
-		Medal[1] = silver;
-		Medal[2] = bronze;
-		Medal[3] = coin;
-		Medal[4] = jewel;
+		Medal[(int)MedalType.Gold] = gold;
+		Medal[(int)MedalType.Silver] = silver;
+		Medal[(int)MedalType.Bronze] = bronze;
+		Medal[(int)MedalType.Coin] = coin;
+		Medal[(int)MedalType.Jewel] = jewel;
 		
 		MedalTotal = (gold+silver+bronze+coin);
 	}
 	
 	public void InitJewel(int jewel)
 	{
-		Medal[4] = jewel;
+		Medal[(int)MedalType.Jewel] = jewel;
 	}
 	
 	public void InitMedal(int gold, int silver, int bronze, int coin)
 	{
-		Medal[0] = gold;
-		Medal[1] = silver;
-		Medal[2] = bronze;
-		Medal[3] = coin;
+		Medal[(int)MedalType.Gold] = gold;
+		Medal[(int)MedalType.Silver] = silver;
+		Medal[(int)MedalType.Bronze] = bronze;
+		Medal[(int)MedalType.Coin] = coin;
 		
 		MedalTotal = (gold+silver+bronze+coin);
 	}
@@ -103,15 +103,15 @@ public class MedalManager : MonoBehaviour
 			
 			if( RemainTimeSecond < 0 )
 			{
-				if( Medal[3] < MedalSlotCount )
+				if( Medal[(int)MedalType.Coin] < MedalSlotCount )
 				{
-					Medal[3]++;
+					Medal[(int)MedalType.Coin]++;
 					MedalTotal++;
 				}
 				
 				isMedalChange = true;
 				
-				if(Medal[3] < MedalSlotCount)
+				if(Medal[(int)MedalType.Coin] < MedalSlotCount)
 				{
 					RemainTimeSecond = StaticRemainTime;
 					isRemainTime = true;
@@ -195,7 +195,7 @@ public class MedalManager : MonoBehaviour
 			coinCount += jewelMultiPoint;
 			if(isRemainTime == false)
 			{
-				if(Medal[3] < MedalSlotCount)
+				if(Medal[(int)MedalType.Coin] < MedalSlotCount)
 				{
 					InitMedalRemainTime(StaticRemainTime);
 				}
@@ -216,7 +216,7 @@ public class MedalManager : MonoBehaviour
 			}
 		}
 		
-		if(Medal[3] <= 0)
+		if(Medal[(int)MedalType.Coin] <= 0)
 		{
 			return false;
 		}
@@ -228,7 +228,7 @@ public class MedalManager : MonoBehaviour
 		
 		if(isRemainTime == false)
 		{
-			if(Medal[3] < MedalSlotCount)
+			if(Medal[(int)MedalType.Coin] < MedalSlotCount)
 			{
 				InitMedalRemainTime(StaticRemainTime);
 			}
@@ -262,11 +262,11 @@ public class MedalManager : MonoBehaviour
 	
 	public void SetCoinFull()
 	{
-		if( Medal[3] >= MedalSlotCount )
+		if( Medal[(int)MedalType.Coin] >= MedalSlotCount )
 					return;
 			
-			MedalTotal += ( MedalSlotCount - Medal[3] );
-			Medal[3]= MedalSlotCount;
+			MedalTotal += ( MedalSlotCount - Medal[(int)MedalType.Coin] );
+			Medal[(int)MedalType.Coin]= MedalSlotCount;
 	}
 	
 	public int GetInitStarCount()
