@@ -575,22 +575,22 @@ public class RankManager : MonoBehaviour
 	{
 		int dailyPesterMaxCount = jData.daily_max_request;
 		jData.daily_request_state.timeattack.ForEach(delegate(RankStateObject obj) {
-			for (int index = 0; index < yesterdayRankList[1].Count; ++index)
+			for (int index = 0; index < yesterdayRankList[(int)RankType.TimeAttack].Count; ++index)
 			{
-				if (obj.uid == yesterdayRankList[1][index].uid)
+				if (obj.uid == yesterdayRankList[(int)RankType.TimeAttack][index].uid)
 				{
-					yesterdayRankList[1][index].medalPesterCount = dailyPesterMaxCount - int.Parse(obj.current);
+					yesterdayRankList[(int)RankType.TimeAttack][index].medalPesterCount = dailyPesterMaxCount - int.Parse(obj.current);
 					break;
 				}
 			}
 		});
 		
 		jData.daily_request_state.highscore.ForEach(delegate(RankStateObject obj) {
-			for (int index = 0; index < yesterdayRankList[0].Count; ++index)
+			for (int index = 0; index < yesterdayRankList[(int)RankType.HighScore].Count; ++index)
 			{
-				if (obj.uid == yesterdayRankList[0][index].uid)
+				if (obj.uid == yesterdayRankList[(int)RankType.HighScore][index].uid)
 				{
-					yesterdayRankList[0][index].medalPesterCount = dailyPesterMaxCount - int.Parse(obj.current);
+					yesterdayRankList[(int)RankType.HighScore][index].medalPesterCount = dailyPesterMaxCount - int.Parse(obj.current);
 					break;
 				}
 			}
@@ -598,22 +598,22 @@ public class RankManager : MonoBehaviour
 		
 		int weeklyPesterMaxCount = jData.weekly_max_request;
 		jData.weekly_request_state.timeattack.ForEach(delegate(RankStateObject obj) {
-			for (int index = 0; index < lastWeeklyRankList[1].Count; ++index)
+			for (int index = 0; index < lastWeeklyRankList[(int)RankType.TimeAttack].Count; ++index)
 			{
-				if (obj.uid == lastWeeklyRankList[1][index].uid)
+				if (obj.uid == lastWeeklyRankList[(int)RankType.TimeAttack][index].uid)
 				{
-					lastWeeklyRankList[1][index].medalPesterCount = weeklyPesterMaxCount - int.Parse(obj.current);
+					lastWeeklyRankList[(int)RankType.TimeAttack][index].medalPesterCount = weeklyPesterMaxCount - int.Parse(obj.current);
 					break;
 				}
 			}
 		});
 		
 		jData.weekly_request_state.highscore.ForEach(delegate(RankStateObject obj) {
-			for (int index = 0; index < lastWeeklyRankList[0].Count; ++index)
+			for (int index = 0; index < lastWeeklyRankList[(int)RankType.HighScore].Count; ++index)
 			{
-				if (obj.uid == lastWeeklyRankList[0][index].uid)
+				if (obj.uid == lastWeeklyRankList[(int)RankType.HighScore][index].uid)
 				{
-					lastWeeklyRankList[0][index].medalPesterCount = weeklyPesterMaxCount - int.Parse(obj.current);
+					lastWeeklyRankList[(int)RankType.HighScore][index].medalPesterCount = weeklyPesterMaxCount - int.Parse(obj.current);
 					break;
 				}
 			}
@@ -626,10 +626,10 @@ public class RankManager : MonoBehaviour
 	/// </summary>
 	void ParseFriendMedalPesterCheck(ref FriendRankList jData)
 	{
-		clearGameCountList[0].Clear();
-		clearGameCountList[1].Clear();
-		totalScoreList[0].Clear();
-		totalScoreList[1].Clear();
+		clearGameCountList[(int)RankType.HighScore].Clear();
+		clearGameCountList[(int)RankType.TimeAttack].Clear();
+		totalScoreList[(int)RankType.HighScore].Clear();
+		totalScoreList[(int)RankType.TimeAttack].Clear();
 		jData.friend_assets.ForEach(delegate(FriendAsset obj) {
 			if (obj.request_deny == "1")
 			{
@@ -642,25 +642,25 @@ public class RankManager : MonoBehaviour
 			// counts only friends.
 			if (obj.uid != KakaoManager.GetInstance().localUserInfo.user_id)
 			{
-				clearGameCountList[0].Add(int.Parse(obj.clear_cnt_highscore));
-	    		clearGameCountList[1].Add(int.Parse(obj.clear_cnt_timeattack));
+				clearGameCountList[(int)RankType.HighScore].Add(int.Parse(obj.clear_cnt_highscore));
+	    		clearGameCountList[(int)RankType.TimeAttack].Add(int.Parse(obj.clear_cnt_timeattack));
 				
-				totalScoreList[0].Add(int.Parse(obj.total_score_highscore));
-				totalScoreList[1].Add(int.Parse(obj.total_score_timeattack));
+				totalScoreList[(int)RankType.HighScore].Add(int.Parse(obj.total_score_highscore));
+				totalScoreList[(int)RankType.TimeAttack].Add(int.Parse(obj.total_score_timeattack));
 			}
 		});
 
     	// Sorted in descending order. GetIndividualRank itself does not depend on the order.
-    	IndividualListSort(ref clearGameCountList[0]);
-    	IndividualListSort(ref clearGameCountList[1]);
-    	IndividualListSort(ref totalScoreList[0]);
-    	IndividualListSort(ref totalScoreList[1]);
+    	IndividualListSort(ref clearGameCountList[(int)RankType.HighScore]);
+    	IndividualListSort(ref clearGameCountList[(int)RankType.TimeAttack]);
+    	IndividualListSort(ref totalScoreList[(int)RankType.HighScore]);
+    	IndividualListSort(ref totalScoreList[(int)RankType.TimeAttack]);
 
-    	KakaoManager.GetInstance().localUserInfo.highScore_ClearCountRank = GetIndividualRank(clearGameCountList[0], KakaoManager.GetInstance().localUserInfo.highScore_ClearCount);
-    	KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCountRank = GetIndividualRank(clearGameCountList[1], KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCount);
+    	KakaoManager.GetInstance().localUserInfo.highScore_ClearCountRank = GetIndividualRank(clearGameCountList[(int)RankType.HighScore], KakaoManager.GetInstance().localUserInfo.highScore_ClearCount);
+    	KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCountRank = GetIndividualRank(clearGameCountList[(int)RankType.TimeAttack], KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCount);
 
-    	KakaoManager.GetInstance().localUserInfo.highScore_TotalScoreRank = GetIndividualRank(totalScoreList[0], KakaoManager.GetInstance().localUserInfo.highScore_TotalScore);
-    	KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScoreRank = GetIndividualRank(totalScoreList[1], KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScore);
+    	KakaoManager.GetInstance().localUserInfo.highScore_TotalScoreRank = GetIndividualRank(totalScoreList[(int)RankType.HighScore], KakaoManager.GetInstance().localUserInfo.highScore_TotalScore);
+    	KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScoreRank = GetIndividualRank(totalScoreList[(int)RankType.TimeAttack], KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScore);
 	}
 	
 	/// <summary>
@@ -703,16 +703,16 @@ public class RankManager : MonoBehaviour
 			KakaoManager.GetInstance().localUserInfo.highScore_ClearCount++;
 			KakaoManager.GetInstance().localUserInfo.highScore_TotalScore +=  score;
 			
-			KakaoManager.GetInstance().localUserInfo.highScore_ClearCountRank = GetIndividualRank(clearGameCountList[0], KakaoManager.GetInstance().localUserInfo.highScore_ClearCount);
-			KakaoManager.GetInstance().localUserInfo.highScore_TotalScoreRank = GetIndividualRank(totalScoreList[0], KakaoManager.GetInstance().localUserInfo.highScore_TotalScore);
+			KakaoManager.GetInstance().localUserInfo.highScore_ClearCountRank = GetIndividualRank(clearGameCountList[(int)RankType.HighScore], KakaoManager.GetInstance().localUserInfo.highScore_ClearCount);
+			KakaoManager.GetInstance().localUserInfo.highScore_TotalScoreRank = GetIndividualRank(totalScoreList[(int)RankType.HighScore], KakaoManager.GetInstance().localUserInfo.highScore_TotalScore);
 		}
 		else
 		{
 			KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCount++;
 			KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScore += score;
 
-			KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCountRank = GetIndividualRank(clearGameCountList[1], KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCount);
-			KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScoreRank = GetIndividualRank(totalScoreList[1], KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScore);
+			KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCountRank = GetIndividualRank(clearGameCountList[(int)RankType.TimeAttack], KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCount);
+			KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScoreRank = GetIndividualRank(totalScoreList[(int)RankType.TimeAttack], KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScore);
 		}
 	}
 
