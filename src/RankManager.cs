@@ -58,42 +58,42 @@ public class RankManager : MonoBehaviour
     /// <summary>
     /// 랭킹에서 유저의 개인 랭킹 리스트 (늘 Max는 20개)
     /// </summary>
-    public List<UserScoreObject>[] playerRank = new List<UserScoreObject>[2];
+    public List<UserScoreObject>[] playerRank = new List<UserScoreObject>[(int)RankType.Count];
 
 	/// <summary>
 	/// 랭킹에서 유저의 주간 랭킹 리스트
 	/// </summary>
-	public List<FriendScoreObject>[] weeklyRankList = new List<FriendScoreObject>[2];
+	public List<FriendScoreObject>[] weeklyRankList = new List<FriendScoreObject>[(int)RankType.Count];
 	
 	/// <summary>
 	/// 랭킹에서 유저의 이전 주간 랭킹 리스트
 	/// </summary>
-	public List<FriendScoreObject>[] lastWeeklyRankList = new List<FriendScoreObject>[2];
+	public List<FriendScoreObject>[] lastWeeklyRankList = new List<FriendScoreObject>[(int)RankType.Count];
 	
 	/// <summary>
 	/// 랭킹에서 유저의 일간 랭킹 리스트
 	/// </summary>
-	public List<FriendScoreObject>[] dailyRankList = new List<FriendScoreObject>[2];
+	public List<FriendScoreObject>[] dailyRankList = new List<FriendScoreObject>[(int)RankType.Count];
 	
 	/// <summary>
 	/// 랭킹에서 유저의 이전 날짜 랭킹 리스트
 	/// </summary>
-	public List<FriendScoreObject>[] yesterdayRankList = new List<FriendScoreObject>[2];
+	public List<FriendScoreObject>[] yesterdayRankList = new List<FriendScoreObject>[(int)RankType.Count];
 	
 	/// <summary>
 	/// 랭킹에서 유저의 전체 랭킹 리스트
 	/// </summary>
-	public List<TotalRankObject>[] totalRankList = new List<TotalRankObject>[2];
+	public List<TotalRankObject>[] totalRankList = new List<TotalRankObject>[(int)RankType.Count];
 	
 	/// <summary>
 	/// 랭킹에서 유저의 각각의 랭킹 타입에 따른 클리어 게임의 갯수 리스트
 	/// </summary>
-	public List<int>[] clearGameCountList = new List<int>[2];
+	public List<int>[] clearGameCountList = new List<int>[(int)RankType.Count];
 	
 	/// <summary>
 	/// 랭킹에서 유저의 각각의 랭킹 타입에 따른 총 점수의 합 리스트
 	/// </summary>
-	public List<int>[] totalScoreList = new List<int>[2];
+	public List<int>[] totalScoreList = new List<int>[(int)RankType.Count];
 	
 	/// <summary>
 	/// 메달 확인 결과 확인 값
@@ -177,7 +177,7 @@ public class RankManager : MonoBehaviour
 			};
 		
 		// Allocates both mode slots up front, so the rank lists are never null once Awake has run.
-		for (int i = 0; i < 2; ++i)
+		for (int i = 0; i < (int)RankType.Count; ++i)
 		{
 			playerRank[i] = new List<UserScoreObject>();
 			
