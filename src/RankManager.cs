@@ -313,8 +313,8 @@ public class RankManager : MonoBehaviour
 			
 			// A request_deny value of 1 turns medal requests off. Any other value turns them on.
 			ConnectionInfo.GetInstance().userInfo.isMedalPesterState = int.Parse(json.is_request_deny) == 1 ? false : true; 
-			// The request and received lists are appended to, not replaced. Each list is parsed
-			// only when it is non-empty.
+			// The request and received lists are replaced only when the server sends a non-empty
+			// one; an empty one leaves the old entries.
 			if (json.gift_req_list.Count > 0)
 			{
 				ParseMedalRequestList(json.gift_req_list);
