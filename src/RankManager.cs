@@ -1474,7 +1474,7 @@ public class RankManager : MonoBehaviour
 	/// <summary>
 	/// Sends a request for one medal to a friend. The return value is always 1, and the outcome
 	/// arrives later in MedalPesterErrorCode: 1 on success, 2 when the request already exists (with
-	/// MedalPesterErrorMsg set), and 0 on a transport error.
+	/// MedalPesterErrorMsg set), and 0 on a transport error or an ERROR_OCCURED reply.
 	/// </summary>
 	public int RequestMedalPester(string targetUID, MedalType medalType, RankTermType termType, RankType rankType, string profileName)
 	{
