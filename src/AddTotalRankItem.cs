@@ -74,10 +74,10 @@ public class AddTotalRankItem : MonoBehaviour
             int weekOfDay = (int)curDate.DayOfWeek;
             // Gives the Sunday to Saturday week holding today. On a Wednesday (3) that is today
             // minus 3 through today plus 3. On a Sunday (0) it is today through today plus 6.
-            System.DateTime sundayThisWeek = curDate.AddDays(6 - weekOfDay);
-            System.DateTime sundayLastWeek = curDate.AddDays(0 - weekOfDay);
+            System.DateTime saturdayThisWeek = curDate.AddDays(6 - weekOfDay);
+            System.DateTime sundayThisWeek = curDate.AddDays(0 - weekOfDay);
             sb.Remove(0, sb.Length);
-            sb.AppendFormat("{0}월 {1}일 - {2}월 {3}일", sundayLastWeek.Month, sundayLastWeek.Day, sundayThisWeek.Month, sundayThisWeek.Day);
+            sb.AppendFormat("{0}월 {1}일 - {2}월 {3}일", sundayThisWeek.Month, sundayThisWeek.Day, saturdayThisWeek.Month, saturdayThisWeek.Day);
 
             indicatorObj[mode].InitItem(IndicatorType.Weekly, false, "랭킹 기간", sb.ToString());
 
