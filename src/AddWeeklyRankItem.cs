@@ -52,11 +52,11 @@ public class AddWeeklyRankItem : MonoBehaviour
                 // Same Sunday to Saturday range as the current week, shifted back seven days.
                 System.DateTime curDate = System.DateTime.Today.AddDays(-7);
                 int weekOfDay = (int)curDate.DayOfWeek;
-                System.DateTime sundayThisWeek = curDate.AddDays(6 - weekOfDay);
+                System.DateTime saturdayLastWeek = curDate.AddDays(6 - weekOfDay);
                 System.DateTime sundayLastWeek = curDate.AddDays(0 - weekOfDay);
 
                 sb.Remove(0, sb.Length);
-                sb.AppendFormat("{0}월 {1}일 - {2}월 {3}일", sundayLastWeek.Month, sundayLastWeek.Day, sundayThisWeek.Month, sundayThisWeek.Day);
+                sb.AppendFormat("{0}월 {1}일 - {2}월 {3}일", sundayLastWeek.Month, sundayLastWeek.Day, saturdayLastWeek.Month, saturdayLastWeek.Day);
 
 				bool resultType = false;
 				if(RankManager.GetInstance().lastWeeklyRankList[rankType].Count <= 3)
