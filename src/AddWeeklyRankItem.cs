@@ -58,13 +58,13 @@ public class AddWeeklyRankItem : MonoBehaviour
                 sb.Remove(0, sb.Length);
                 sb.AppendFormat("{0}월 {1}일 - {2}월 {3}일", sundayLastWeek.Month, sundayLastWeek.Day, saturdayLastWeek.Month, saturdayLastWeek.Day);
 
-				bool resultType = false;
+				bool isBtnEnable = false;
 				if(RankManager.GetInstance().lastWeeklyRankList[rankType].Count <= 3)
 				{
-					resultType = false;
+					isBtnEnable = false;
 				}
 
-                lastWeek.InitItem(IndicatorType.Weekly, resultType, "지난주", sb.ToString());
+                lastWeek.InitItem(IndicatorType.Weekly, isBtnEnable, "지난주", sb.ToString());
 
                 indicatorList[rankType] = lastWeek;
             }
