@@ -38,7 +38,7 @@ public class AddWeeklyRankItem : MonoBehaviour
             leagueItemList[rankType] = new List<RankItem>();
             leagueBigItemList[rankType] = new List<RankBigItem>();
 
-			bool isMedalMode = false;
+			bool isReplay = false;
 
             // The last-week indicator exists only when last week has entries. Otherwise
             // indicatorList keeps its empty slot, and the layout code checks for that.
@@ -95,7 +95,7 @@ public class AddWeeklyRankItem : MonoBehaviour
 						addItem.transform.parent = gameObject.transform;
 						addItem.transform.localScale = new Vector3(1f, 1f, 1f);
 
-						addItem.InitItemByMedal(isMessageBlocked, RankTermType.LastWeek, kakaoInfo.nickname, userInfo.lv, kakaoInfo.profile_image_url, kakaoInfo.user_id, index, int.Parse(userInfo.score), userInfo.medalPesterCount, isMedalMode);
+						addItem.InitItemByMedal(isMessageBlocked, RankTermType.LastWeek, kakaoInfo.nickname, userInfo.lv, kakaoInfo.profile_image_url, kakaoInfo.user_id, index, int.Parse(userInfo.score), userInfo.medalPesterCount, isReplay);
 
 						lastWeekleagueItemList[rankType].Add(addItem);
 					}
@@ -106,7 +106,7 @@ public class AddWeeklyRankItem : MonoBehaviour
 						bigAddItem.transform.parent = gameObject.transform;
 						bigAddItem.transform.localScale = new Vector3(1f, 1f, 1f);
 
-						bigAddItem.InitItemByMedal(isMessageBlocked, RankTermType.LastWeek, kakaoInfo.nickname, userInfo.lv, kakaoInfo.profile_image_url, kakaoInfo.user_id, index, int.Parse(userInfo.score), userInfo.medalPesterCount, isMedalMode);
+						bigAddItem.InitItemByMedal(isMessageBlocked, RankTermType.LastWeek, kakaoInfo.nickname, userInfo.lv, kakaoInfo.profile_image_url, kakaoInfo.user_id, index, int.Parse(userInfo.score), userInfo.medalPesterCount, isReplay);
 
 						lastWeekleagueBigItemList[rankType].Add(bigAddItem);
 					}
@@ -143,7 +143,7 @@ public class AddWeeklyRankItem : MonoBehaviour
 						addItem.transform.parent = gameObject.transform;
 						addItem.transform.localScale = new Vector3(1f, 1f, 1f);
 
-						addItem.InitItem(RankTermType.Weekly, kakaoInfo.nickname, userInfo.lv, kakaoInfo.profile_image_url, kakaoInfo.user_id, index, int.Parse(userInfo.score), isMedalMode);
+						addItem.InitItem(RankTermType.Weekly, kakaoInfo.nickname, userInfo.lv, kakaoInfo.profile_image_url, kakaoInfo.user_id, index, int.Parse(userInfo.score), isReplay);
 
 						leagueItemList[rankType].Add(addItem);
 					}
@@ -154,7 +154,7 @@ public class AddWeeklyRankItem : MonoBehaviour
 						bigAddItem.transform.parent = gameObject.transform;
 						bigAddItem.transform.localScale = new Vector3(1f, 1f, 1f);
 
-						bigAddItem.InitItem(RankTermType.Weekly, kakaoInfo.nickname, userInfo.lv, kakaoInfo.profile_image_url, kakaoInfo.user_id, index, int.Parse(userInfo.score), isMedalMode);
+						bigAddItem.InitItem(RankTermType.Weekly, kakaoInfo.nickname, userInfo.lv, kakaoInfo.profile_image_url, kakaoInfo.user_id, index, int.Parse(userInfo.score), isReplay);
 
 						leagueBigItemList[rankType].Add(bigAddItem);
 					}
