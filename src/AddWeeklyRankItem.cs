@@ -118,10 +118,10 @@ public class AddWeeklyRankItem : MonoBehaviour
             now.transform.parent = gameObject.transform;
             now.transform.localScale = new Vector3(1f, 1f, 1f);
 
-            int weekOfDay2 = (int)System.DateTime.Today.DayOfWeek;
+            int todayWeekOfDay = (int)System.DateTime.Today.DayOfWeek;
             // Counts down to the coming Sunday at midnight. On a Wednesday that is today plus 4
             // days, on a Sunday today plus 7.
-            System.DateTime sunday = System.DateTime.Today.AddDays(7 - weekOfDay2);
+            System.DateTime sunday = System.DateTime.Today.AddDays(7 - todayWeekOfDay);
             System.TimeSpan resultTime = sunday - System.DateTime.Now;
 
             now.InitItem(IndicatorType.Weekly, false, "이번주", GetOddTimeString(resultTime));
