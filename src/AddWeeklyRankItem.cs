@@ -114,9 +114,9 @@ public class AddWeeklyRankItem : MonoBehaviour
 				}
             }
 
-            LastWeekIndicator now = Instantiate(lastWeekIndicator) as LastWeekIndicator;
-            now.transform.parent = gameObject.transform;
-            now.transform.localScale = new Vector3(1f, 1f, 1f);
+            LastWeekIndicator thisWeek = Instantiate(lastWeekIndicator) as LastWeekIndicator;
+            thisWeek.transform.parent = gameObject.transform;
+            thisWeek.transform.localScale = new Vector3(1f, 1f, 1f);
 
             int todayWeekOfDay = (int)System.DateTime.Today.DayOfWeek;
             // Counts down to the coming Sunday at midnight. On a Wednesday that is today plus 4
@@ -124,9 +124,9 @@ public class AddWeeklyRankItem : MonoBehaviour
             System.DateTime sunday = System.DateTime.Today.AddDays(7 - todayWeekOfDay);
             System.TimeSpan resultTime = sunday - System.DateTime.Now;
 
-            now.InitItem(IndicatorType.Weekly, false, "이번주", GetOddTimeString(resultTime));
+            thisWeek.InitItem(IndicatorType.Weekly, false, "이번주", GetOddTimeString(resultTime));
 
-            leagueIndicatorList[rankType] = now;
+            leagueIndicatorList[rankType] = thisWeek;
 
             index = 1;
             
