@@ -50,10 +50,10 @@ public class AddDailyRankItem : MonoBehaviour {
                 indicatorItem.transform.parent = this.gameObject.transform;
                 indicatorItem.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
-                DateTime tempDate = DateTime.Today.AddDays(-1);
+                DateTime yesterday = DateTime.Today.AddDays(-1);
 
                 sb.Remove(0, sb.Length);
-                sb.AppendFormat("{0}월 {1}일", tempDate.Month, tempDate.Day);
+                sb.AppendFormat("{0}월 {1}일", yesterday.Month, yesterday.Day);
 
                 bool isSimpleViewType = false;
 
