@@ -111,9 +111,9 @@ public class AddDailyRankItem : MonoBehaviour {
 
             // Time left until midnight: at 21:30 the result is 2h30m. The today header is always
             // made, even with no entries.
-            DateTime tempDate_1 = DateTime.Today.AddDays(1);
+            DateTime tomorrow = DateTime.Today.AddDays(1);
             sb.Remove(0, sb.Length);
-            TimeSpan resultTime = tempDate_1 - DateTime.Now;
+            TimeSpan resultTime = tomorrow - DateTime.Now;
             
 
             indicatorItem_1.InitItem(IndicatorType.Daily, false,"오늘", GetOddTimeString(resultTime));
