@@ -104,10 +104,10 @@ public class AddDailyRankItem : MonoBehaviour {
                 }
 
             }
-            LastWeekIndicator indicatorItem_1 = Instantiate(yesterDayIndicator) as LastWeekIndicator;
+            LastWeekIndicator todayIndicator = Instantiate(yesterDayIndicator) as LastWeekIndicator;
 
-            indicatorItem_1.transform.parent = this.gameObject.transform;
-            indicatorItem_1.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+            todayIndicator.transform.parent = this.gameObject.transform;
+            todayIndicator.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
             // Time left until midnight: at 21:30 the result is 2h30m. The today header is always
             // made, even with no entries.
@@ -116,9 +116,9 @@ public class AddDailyRankItem : MonoBehaviour {
             TimeSpan resultTime = tomorrow - DateTime.Now;
             
 
-            indicatorItem_1.InitItem(IndicatorType.Daily, false,"오늘", GetOddTimeString(resultTime));
+            todayIndicator.InitItem(IndicatorType.Daily, false,"오늘", GetOddTimeString(resultTime));
 
-            leagueIndicatorList[i] = indicatorItem_1;
+            leagueIndicatorList[i] = todayIndicator;
 
             //create league item
             itemIndex = 1;
