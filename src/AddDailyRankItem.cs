@@ -40,7 +40,7 @@ public class AddDailyRankItem : MonoBehaviour {
             leagueBigItemList[i] = new List<RankBigItem>();
             leagueItemList[i] = new List<RankItem>();
 
-            bool medalPesterRestraintType = false;
+            bool isReplay = false;
 
             // The yesterday header is made only when there are entries. Otherwise indicatorList[i]
             // stays null, and SetItemPosition checks for that.
@@ -89,7 +89,7 @@ public class AddDailyRankItem : MonoBehaviour {
                         rankItem.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                         // int.Parse throws if the server score is not an integer.
                         rankItem.InitItemByMedal(blockedType, RankTermType.YesterDay, user.nickname, friend.lv, user.profile_image_url
-                                                , user.user_id, itemIndex, int.Parse(friend.score), friend.medalPesterCount, medalPesterRestraintType);
+                                                , user.user_id, itemIndex, int.Parse(friend.score), friend.medalPesterCount, isReplay);
                         yesterDayleagueItemList[i].Add(rankItem);
                     }
                     else {
@@ -97,7 +97,7 @@ public class AddDailyRankItem : MonoBehaviour {
                         rankItem.transform.parent = this.gameObject.transform;
                         rankItem.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                         rankItem.InitItemByMedal(blockedType, RankTermType.YesterDay, user.nickname, friend.lv, user.profile_image_url
-                                                , user.user_id, itemIndex, int.Parse(friend.score), friend.medalPesterCount, medalPesterRestraintType);
+                                                , user.user_id, itemIndex, int.Parse(friend.score), friend.medalPesterCount, isReplay);
                         yesterDayleagueBigItemList[i].Add(rankItem);
                     }
                     ++itemIndex;
@@ -132,7 +132,7 @@ public class AddDailyRankItem : MonoBehaviour {
                         rankItem.transform.parent = this.gameObject.transform;
                         rankItem.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                         rankItem.InitItem(RankTermType.Daily, user.nickname, friend.lv, user.profile_image_url
-                                            , user.user_id, itemIndex, int.Parse(friend.score), medalPesterRestraintType);
+                                            , user.user_id, itemIndex, int.Parse(friend.score), isReplay);
                         leagueItemList[i].Add(rankItem);
                     }
                     else {
@@ -140,7 +140,7 @@ public class AddDailyRankItem : MonoBehaviour {
                         rankItem.transform.parent = this.gameObject.transform;
                         rankItem.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                         rankItem.InitItem(RankTermType.Daily, user.nickname, friend.lv, user.profile_image_url, user.user_id
-                                , itemIndex, int.Parse(friend.score), medalPesterRestraintType);
+                                , itemIndex, int.Parse(friend.score), isReplay);
                         leagueBigItemList[i].Add(rankItem);
                     }
                     itemIndex++;
