@@ -55,14 +55,14 @@ public class AddDailyRankItem : MonoBehaviour {
                 sb.Remove(0, sb.Length);
                 sb.AppendFormat("{0}월 {1}일", yesterday.Month, yesterday.Day);
 
-                bool isSimpleViewType = false;
+                bool isBtnEnable = false;
 
-                // isSimpleViewType ends up false in every case, so the full list is always shown.
+                // isBtnEnable ends up false in every case, so the full list is always shown.
                 if (RankManager.GetInstance().yesterdayRankList[i].Count <= 3) {
-                    isSimpleViewType = false;
+                    isBtnEnable = false;
                 }
 
-                indicatorItem.InitItem(IndicatorType.Daily, isSimpleViewType , "어제", sb.ToString());
+                indicatorItem.InitItem(IndicatorType.Daily, isBtnEnable , "어제", sb.ToString());
 
                 indicatorList[i] = indicatorItem;
             }
