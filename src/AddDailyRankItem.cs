@@ -57,7 +57,7 @@ public class AddDailyRankItem : MonoBehaviour {
 
                 bool isBtnEnable = false;
 
-                // isBtnEnable ends up false in every case, so the full list is always shown.
+                // isBtnEnable ends up false in every case, so the header's view button never shows.
                 if (RankManager.GetInstance().yesterdayRankList[i].Count <= 3) {
                     isBtnEnable = false;
                 }
