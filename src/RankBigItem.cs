@@ -139,9 +139,9 @@ public class RankBigItem : MonoBehaviour
 			
 		this.scoreLabel.text = score.ToString("n0");
 			
-		// Despite the name, this flag is false only for the player's own row, which keeps the
-		// count badge hidden there.
-		bool myReplay = true;
+		// This flag is false only for the player's own row, which keeps the count badge hidden
+		// there.
+		bool isOtherUser = true;
 		
 		if (this.targetUID != KakaoManager.GetInstance().GetPlayerInfo().user_id)
 		{
@@ -151,7 +151,7 @@ public class RankBigItem : MonoBehaviour
 		}
 		else
 		{
-			myReplay = false;
+			isOtherUser = false;
 			NGUITools.SetActive(this.pesterCountLabel.gameObject, false);
 			NGUITools.SetActive(this.PesterBgSprite.gameObject, false);
 			NGUITools.SetActive(this.matchOrMedalBtn.gameObject, false);
@@ -170,7 +170,7 @@ public class RankBigItem : MonoBehaviour
 			NGUITools.SetActive(this.PesterBgSprite.gameObject, false);
 			NGUITools.SetActive(this.matchOrMedalBtn.gameObject, false);
 		}
-		else if (myReplay == true)
+		else if (isOtherUser == true)
 		{
 			NGUITools.SetActive(this.pesterCountLabel.gameObject, true);
 			NGUITools.SetActive(this.PesterBgSprite.gameObject, true);

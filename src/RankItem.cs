@@ -127,7 +127,7 @@ public class RankItem : MonoBehaviour
 		this.scoreLabel.text = score.ToString("n0");
 			
 		// False only on the player's own row, which keeps the count badge hidden there.
-		bool myReplay = true;
+		bool isOtherUser = true;
 		
 		if (this.targetUID != KakaoManager.GetInstance().GetPlayerInfo().user_id)
 		{
@@ -137,7 +137,7 @@ public class RankItem : MonoBehaviour
 		}
 		else
 		{
-			myReplay = false;
+			isOtherUser = false;
 			NGUITools.SetActive(this.pesterCountLabel.gameObject, false);
 			NGUITools.SetActive(this.PesterBgSprite.gameObject, false);
 			NGUITools.SetActive(this.matchOrMedalBtn.gameObject, false);
@@ -156,7 +156,7 @@ public class RankItem : MonoBehaviour
 			NGUITools.SetActive(this.PesterBgSprite.gameObject, false);
 			NGUITools.SetActive(this.matchOrMedalBtn.gameObject, false);
 		}
-		else if (myReplay == true)
+		else if (isOtherUser == true)
 		{
 			NGUITools.SetActive(this.pesterCountLabel.gameObject, true);
 			NGUITools.SetActive(this.PesterBgSprite.gameObject, true);
