@@ -154,11 +154,11 @@ public class AddIndividualItem : MonoBehaviour
 
 	void SetIndividualData(RankType rankType)
 	{
-		// Index 0 reads the highScore_ totals and any other value reads the timeAttack_ totals.
-		int playCount = (int)rankType == 0 ? KakaoManager.GetInstance().localUserInfo.highScore_ClearCount : KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCount;
-		int totalScore = (int)rankType == 0 ? KakaoManager.GetInstance().localUserInfo.highScore_TotalScore : KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScore;
-		int winChallengeCount = (int)rankType == 0 ? KakaoManager.GetInstance().localUserInfo.highScore_WinCount_Challenge : KakaoManager.GetInstance().localUserInfo.timeAttack_WinCount_Challenge;
-		int winDefenceCount = (int)rankType == 0 ? KakaoManager.GetInstance().localUserInfo.highScore_WinCount_Defense : KakaoManager.GetInstance().localUserInfo.timeAttack_WinCount_Defense;
+		// HighScore reads the highScore_ totals and any other type reads the timeAttack_ totals.
+		int playCount = rankType == RankType.HighScore ? KakaoManager.GetInstance().localUserInfo.highScore_ClearCount : KakaoManager.GetInstance().localUserInfo.timeAttack_ClearCount;
+		int totalScore = rankType == RankType.HighScore ? KakaoManager.GetInstance().localUserInfo.highScore_TotalScore : KakaoManager.GetInstance().localUserInfo.timeAttack_TotalScore;
+		int winChallengeCount = rankType == RankType.HighScore ? KakaoManager.GetInstance().localUserInfo.highScore_WinCount_Challenge : KakaoManager.GetInstance().localUserInfo.timeAttack_WinCount_Challenge;
+		int winDefenceCount = rankType == RankType.HighScore ? KakaoManager.GetInstance().localUserInfo.highScore_WinCount_Defense : KakaoManager.GetInstance().localUserInfo.timeAttack_WinCount_Defense;
 
 		bigDataItemInst.InitItem(playCount, totalScore, winChallengeCount, winDefenceCount);
 	}
