@@ -248,9 +248,9 @@ public class AddTotalRankItem : MonoBehaviour
 				if(moveIndex > 5 && viewIndex + 1 < RankManager.GetInstance().totalRankList[(int)curLeagueType].Count)
 				{
 					TotalRankItem moveObj = leagueItemList[(int)curLeagueType][0];
-					int leagueItemCount = leagueItemList[(int)curLeagueType].Count - 1;
+					int lastItemIndex = leagueItemList[(int)curLeagueType].Count - 1;
 
-					Vector3 movePos = leagueItemList[(int)curLeagueType][leagueItemCount].gameObject.transform.position;
+					Vector3 movePos = leagueItemList[(int)curLeagueType][lastItemIndex].gameObject.transform.position;
 					movePos.y -= 0.115f;
 					moveObj.gameObject.transform.parent = gameObject.transform;
 					moveObj.gameObject.transform.position = movePos;
@@ -264,7 +264,7 @@ public class AddTotalRankItem : MonoBehaviour
 					// Moving the row from the front to the end keeps the list in on-screen order,
 					// which the next recycle relies on.
 					leagueItemList[(int)curLeagueType].Remove(moveObj);
-					leagueItemList[(int)curLeagueType].Insert(leagueItemCount, moveObj);
+					leagueItemList[(int)curLeagueType].Insert(lastItemIndex, moveObj);
 
 					UIDraggablePanel draggablePanel = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
 					draggablePanel.UpdateScrollbars(true);
@@ -286,9 +286,9 @@ public class AddTotalRankItem : MonoBehaviour
 				moveIndex++;
 
 				TotalRankItem moveObj = leagueItemList[(int)curLeagueType][0];
-				int leagueItemCount = leagueItemList[(int)curLeagueType].Count - 1;
+				int lastItemIndex = leagueItemList[(int)curLeagueType].Count - 1;
 
-				Vector3 movePos = leagueItemList[(int)curLeagueType][leagueItemCount].gameObject.transform.position;
+				Vector3 movePos = leagueItemList[(int)curLeagueType][lastItemIndex].gameObject.transform.position;
 				movePos.y -= 0.115f;
 				moveObj.gameObject.transform.parent = gameObject.transform;
 				moveObj.gameObject.transform.position = movePos;
@@ -298,7 +298,7 @@ public class AddTotalRankItem : MonoBehaviour
                 moveObj.InitItem(viewIndex + 1, userInfo.name, int.Parse(userInfo.score), userInfo.uid == userID ? true : false, userInfo.uid);
 
 				leagueItemList[(int)curLeagueType].Remove(moveObj);
-				leagueItemList[(int)curLeagueType].Insert(leagueItemCount, moveObj);
+				leagueItemList[(int)curLeagueType].Insert(lastItemIndex, moveObj);
 
 				UIDraggablePanel draggablePanel = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
 				draggablePanel.UpdateScrollbars(true);
@@ -314,8 +314,8 @@ public class AddTotalRankItem : MonoBehaviour
 				viewIndex--;
 				moveIndex--;
 
-				int leagueItemCount = leagueItemList[(int)curLeagueType].Count - 1;
-				TotalRankItem moveObj = leagueItemList[(int)curLeagueType][leagueItemCount];
+				int lastItemIndex = leagueItemList[(int)curLeagueType].Count - 1;
+				TotalRankItem moveObj = leagueItemList[(int)curLeagueType][lastItemIndex];
 				Vector3 movePos = leagueItemList[(int)curLeagueType][0].gameObject.transform.position;
 				movePos.y += 0.115f;
 				moveObj.gameObject.transform.parent = gameObject.transform;
