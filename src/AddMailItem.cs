@@ -31,10 +31,10 @@ public class AddMailItem : MonoBehaviour {
             }
         }
 
-        MailReceiveItem[] mailReceiveItem = base.GetComponentsInChildren<MailReceiveItem>();
-        for (int i = 0; i < mailReceiveItem.Length; ++i) {
-            if (mailReceiveItem[i].gameObject != base.gameObject) {
-                DestroyImmediate(mailReceiveItem[i].gameObject);
+        MailReceiveItem[] mailReceiveList = base.GetComponentsInChildren<MailReceiveItem>();
+        for (int i = 0; i < mailReceiveList.Length; ++i) {
+            if (mailReceiveList[i].gameObject != base.gameObject) {
+                DestroyImmediate(mailReceiveList[i].gameObject);
             }
         }
     }
