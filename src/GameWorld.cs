@@ -787,11 +787,11 @@ public class GameWorld : MonoBehaviour {
         }
         
         for(int i = 0; i < ReplayMode.GetInstance().dealerCardList.Count; i++) {
-            int num = ReplayMode.GetInstance().dealerCardList[i];
+            int cardIndex = ReplayMode.GetInstance().dealerCardList[i];
             // A card index is encoded as (suit-1)*13 + rank. For example, 14 gives suit 2 and rank
             // 1, and 26 gives suit 2 and rank 13.
-            CardSuit suit = (CardSuit)((num - 1) / 13 + 1);
-            CardRank rank = (CardRank)((num % 13 == 0) ? 13 : num % 13);
+            CardSuit suit = (CardSuit)((cardIndex - 1) / 13 + 1);
+            CardRank rank = (CardRank)((cardIndex % 13 == 0) ? 13 : cardIndex % 13);
 
             Card dealCard = Dealer.FindCardToTail(suit, rank);
             // Each recorded card is moved to position i in order, which rebuilds the original
@@ -955,9 +955,9 @@ public class GameWorld : MonoBehaviour {
         } else if(GameMgr.self.gameSubType == GameSubType.Match) {
             Dealer.Deck = new Deck(this.Game);
             ReplayDataInfo info = ReplayMode.GetInstance().replayDataInfo;
-            foreach(int num in info.replayData[(int)ReplayMode.ReplayDataType.DealerCardList]) {
-                CardSuit suit = (CardSuit)((num - 1) / 13 + 1);
-                CardRank rank = (CardRank)((num % 13 == 0) ? 13 : num % 13);
+            foreach(int cardIndex in info.replayData[(int)ReplayMode.ReplayDataType.DealerCardList]) {
+                CardSuit suit = (CardSuit)((cardIndex - 1) / 13 + 1);
+                CardRank rank = (CardRank)((cardIndex % 13 == 0) ? 13 : cardIndex % 13);
 
                 Dealer.Deck.Cards.Add(new Card(rank, suit, Dealer.Deck));
             }
@@ -1818,9 +1818,9 @@ public class GameWorld : MonoBehaviour {
         Dealer.Deck = new Deck(Game);
         ReplayDataInfo info = ReplayMode.GetInstance().replayDataInfo;
 
-        foreach(int num in info.replayData[(int)ReplayMode.ReplayDataType.DealerCardList]) {
-            CardSuit suit = (CardSuit)((num - 1) / 13 + 1);
-            CardRank rank = (CardRank)((num % 13 == 0) ? 13 : num % 13);
+        foreach(int cardIndex in info.replayData[(int)ReplayMode.ReplayDataType.DealerCardList]) {
+            CardSuit suit = (CardSuit)((cardIndex - 1) / 13 + 1);
+            CardRank rank = (CardRank)((cardIndex % 13 == 0) ? 13 : cardIndex % 13);
 
             Dealer.Deck.Cards.Add(new Card(rank, suit, Dealer.Deck));
         }
