@@ -1585,11 +1585,11 @@ public class GameWorld : MonoBehaviour {
         Deck beforeDeck = rowDecks[rowIndex];
         Deck currentDeck = rowDecks[beforeIndex];
 
-        int ammmm = beforeDeck.Cards.Count - moveIndex;
+        int startIndex = beforeDeck.Cards.Count - moveIndex;
         DeckModel currentDeckModel = GetDeckShape(currentDeck);
         // Like the drag loop, this has no increment and relies on each reassignment shrinking
         // beforeDeck.
-        for(int i = ammmm; i < beforeDeck.Cards.Count; ) {
+        for(int i = startIndex; i < beforeDeck.Cards.Count; ) {
             beforeDeck.Cards[i].Deck = currentDeck;
 
             CardModel currentCard = GetCardShape(currentDeck.TopCard);
@@ -1609,9 +1609,9 @@ public class GameWorld : MonoBehaviour {
         Deck beforeDeck = rowDecks[rowIndex];
         Deck currentDeck = JokerDeck.Deck;
 
-        int ammmm = beforeDeck.Cards.Count - 1;
+        int startIndex = beforeDeck.Cards.Count - 1;
         DeckModel currentDeckModel = GetDeckShape(currentDeck);
-        for(int i = ammmm; i < beforeDeck.Cards.Count;) {
+        for(int i = startIndex; i < beforeDeck.Cards.Count;) {
             beforeDeck.Cards[i].Deck = currentDeck;
 
             CardModel currentCard = GetCardShape(currentDeck.TopCard);
