@@ -1593,8 +1593,8 @@ public class GameWorld : MonoBehaviour {
             beforeDeck.Cards[i].Deck = currentDeck;
 
             CardModel currentCard = GetCardShape(currentDeck.TopCard);
-            Vector3 dd = currentDeckModel.GetCardPosition(currentDeck.TopCard);
-            currentCard.moveProperty.Init(dd, 0.2f);
+            Vector3 cardMovePos = currentDeckModel.GetCardPosition(currentDeck.TopCard);
+            currentCard.moveProperty.Init(cardMovePos, 0.2f);
             currentCard.moveProperty.InitYAngle(-180f);
             currentCard.State = CardModel.CardState.Move;
         }
@@ -1615,8 +1615,8 @@ public class GameWorld : MonoBehaviour {
             beforeDeck.Cards[i].Deck = currentDeck;
 
             CardModel currentCard = GetCardShape(currentDeck.TopCard);
-            Vector3 dd = currentDeckModel.GetCardPosition(currentDeck.TopCard);
-            currentCard.moveProperty.Init(dd, 0.2f);
+            Vector3 cardMovePos = currentDeckModel.GetCardPosition(currentDeck.TopCard);
+            currentCard.moveProperty.Init(cardMovePos, 0.2f);
             currentCard.moveProperty.InitYAngle(-180f);
             currentCard.State = CardModel.CardState.Move;
         }
@@ -1642,8 +1642,8 @@ public class GameWorld : MonoBehaviour {
                     stackDeckModelList[i].Deck.Cards[j].Deck = secondDeck;
 
                     CardModel currentCard = GetCardShape(secondDeck.TopCard);
-                    Vector3 dd = secondDeckModel.GetCardPosition(secondDeck.TopCard);
-                    currentCard.moveProperty.Init(dd, 0.2f);
+                    Vector3 cardMovePos = secondDeckModel.GetCardPosition(secondDeck.TopCard);
+                    currentCard.moveProperty.Init(cardMovePos, 0.2f);
                     currentCard.moveProperty.InitYAngle(-180f);
                     currentCard.State = CardModel.CardState.Move;
                 }
@@ -1652,8 +1652,8 @@ public class GameWorld : MonoBehaviour {
                     stackDeckModelList[i].Deck.Cards[j].Deck = firstDeck;
 
                     CardModel currentCard = GetCardShape(firstDeck.TopCard);
-                    Vector3 dd = firstDeckModel.GetCardPosition(firstDeck.TopCard);
-                    currentCard.moveProperty.Init(dd, 0.2f);
+                    Vector3 cardMovePos = firstDeckModel.GetCardPosition(firstDeck.TopCard);
+                    currentCard.moveProperty.Init(cardMovePos, 0.2f);
                     currentCard.moveProperty.InitYAngle(-180f);
                     currentCard.State = CardModel.CardState.Move;
                 }
