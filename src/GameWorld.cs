@@ -1937,8 +1937,8 @@ public class GameWorld : MonoBehaviour {
                     }
                     isContinue = true;
                     if(waitTime == 0f) {
-                        int colorNum = (int)cardModel.Card.Suit - 1;
-                        EffectManager.GetInstance().PlayEffect((EffectType)(EffectType.Bling_Heart2 + colorNum), newDeck.GetCardPosition(cardModel.Card));
+                        int suitIndex = (int)cardModel.Card.Suit - 1;
+                        EffectManager.GetInstance().PlayEffect((EffectType)(EffectType.Bling_Heart2 + suitIndex), newDeck.GetCardPosition(cardModel.Card));
                     }
 
                     waitTime = 0;
