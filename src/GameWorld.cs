@@ -214,7 +214,7 @@ public class GameWorld : MonoBehaviour {
             // Suit values start at 1, so subtracting 1 gives a 0-based offset into the four
             // consecutive Bling effects starting at Bling_Heart2.
             int suitIndex = (int)cardShape.Card.Suit - 1;
-            EffectManager.GetInstance().PlayEffect((EffectType)(EffectType.Bling_Heart2 + suitIndex), newDeckShape.GetCardPosition(cardShape.Card));
+            EffectManager.GetInstance().PlayEffect(EffectType.Bling_Heart2 + suitIndex, newDeckShape.GetCardPosition(cardShape.Card));
             // The coroutine animates the moved run into place, then recomputes draggability.
             StartCoroutine(CorrentCardBeforeEvent(cardShape, newDeckShape));
 
@@ -1938,7 +1938,7 @@ public class GameWorld : MonoBehaviour {
                     isContinue = true;
                     if(waitTime == 0f) {
                         int suitIndex = (int)cardModel.Card.Suit - 1;
-                        EffectManager.GetInstance().PlayEffect((EffectType)(EffectType.Bling_Heart2 + suitIndex), newDeck.GetCardPosition(cardModel.Card));
+                        EffectManager.GetInstance().PlayEffect(EffectType.Bling_Heart2 + suitIndex, newDeck.GetCardPosition(cardModel.Card));
                     }
 
                     waitTime = 0;
