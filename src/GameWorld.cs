@@ -1906,7 +1906,7 @@ public class GameWorld : MonoBehaviour {
         // Rows 1 and 2 of the replay data are the moved card index and the target deck index. A
         // card index of 0 with deck 0 is a stock click, and a card index of 0 with another deck is
         // a card reveal.
-        int replayCount = dataInfo.replayData[1].Count;
+        int replayCount = dataInfo.replayData[(int)ReplayMode.ReplayDataType.MoveIndex].Count;
         CardModel cardModel = null;
         
         while(replayIndex < replayCount) {
@@ -1947,8 +1947,8 @@ public class GameWorld : MonoBehaviour {
                 }
             }
             if(isContinue && replayIndex < replayCount) {
-                int moveIndex = dataInfo.replayData[1][replayIndex];
-                int deckIndex = dataInfo.replayData[2][replayIndex];
+                int moveIndex = dataInfo.replayData[(int)ReplayMode.ReplayDataType.MoveIndex][replayIndex];
+                int deckIndex = dataInfo.replayData[(int)ReplayMode.ReplayDataType.ArrivalDeckIndex][replayIndex];
                 if(moveIndex != 0) {
                     CardSuit suit = (CardSuit)((moveIndex - 1) / 13 + 1);
                     CardRank rank = (CardRank)((moveIndex % 13 == 0) ? 13 : moveIndex % 13);
