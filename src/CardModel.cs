@@ -400,8 +400,6 @@ public class CardModel : MonoBehaviour
                    
                     ReplayMode.GetInstance().AddMoveCardIndex(Card);
 
-                    TimeSpan diff = DateTime.Now - dragStartTime;
-
                     colCardModelList.Clear();
                     colDeckModelList.Clear();
 
@@ -442,8 +440,6 @@ public class CardModel : MonoBehaviour
                             oldDeckModel.DeckCardsPosReadjust();
 
                         ReplayMode.GetInstance().AddMoveCardIndex(Card);
-
-                        TimeSpan diff = DateTime.Now - dragStartTime;
                     }
 
                     // The landing failed sound plays only when no fallback deck was found, whether
@@ -1155,7 +1151,6 @@ public class CardModel : MonoBehaviour
 				// of 0.25) it is halfway to the stick-out offset. Once fully out it stays out
 				// until release.
 				float dragRate = dist / 0.25f;
-				float clampRate = dist / 0.5f;
                 Vector3 addStrickOutPos = m_addStrickOutPos;
                 // A run of more than one card in the deck uses the larger lift offset.
                 if (Card.Deck.Cards.Count > 1)
