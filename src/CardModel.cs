@@ -775,7 +775,7 @@ public class CardModel : MonoBehaviour
             }
         }
 
-        if (Card.Deck.StackType != DeckStackType.ST_NONE && Card == Card.Deck.TopCard)
+        if (Card.Deck.StackType != DeckStackType.ST_GENERAL && Card == Card.Deck.TopCard)
         {
             if (Card.Deck.StackType == DeckStackType.ST_SUIT)
             {
@@ -813,7 +813,7 @@ public class CardModel : MonoBehaviour
         }
 
         //최상단 카드 일 때
-        if (Card.Deck.StackType == DeckStackType.ST_NONE && Card == Card.Deck.TopCard)
+        if (Card.Deck.StackType == DeckStackType.ST_GENERAL && Card == Card.Deck.TopCard)
         {
             gameWorld.PlayNormalSuitSound(deckModel);
         }

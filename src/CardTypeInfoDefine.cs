@@ -150,7 +150,6 @@ public enum EffectType
 public enum DeckStackType
 {
 	ST_GENERAL,    // 테이블 해당 되지 않는 곳
-	ST_NONE = ST_GENERAL,
 	ST_COLOR,     
 	ST_SUIT,    
 }
