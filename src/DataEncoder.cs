@@ -275,21 +275,21 @@ public class ReplayMode : MonoBehaviour
 		int cnt = 0;
 
 		char[] delimiter = {'[', ']' };
-		string[] data0 = data.Split(delimiter);
-		for (int x = 0; x < data0.Length; ++x)
+		string[] groups = data.Split(delimiter);
+		for (int x = 0; x < groups.Length; ++x)
 		{
-			if (data0[x].Length > 0)
+			if (groups[x].Length > 0)
 			{
 				char[] delimiter1 = { ',' };
-				string[] data1 = data0[x].Split(delimiter1, StringSplitOptions.RemoveEmptyEntries);
+				string[] values = groups[x].Split(delimiter1, StringSplitOptions.RemoveEmptyEntries);
 
-				if (data1.Length > 0)
+				if (values.Length > 0)
 				{
 					saveData.replayData[cnt] = new List<int>();
 
-					for (int y = 0; y < data1.Length; ++y)
+					for (int y = 0; y < values.Length; ++y)
 					{
-						saveData.replayData[cnt].Add(Int32.Parse(data1[y]));
+						saveData.replayData[cnt].Add(Int32.Parse(values[y]));
 					}
 
 					cnt++;
