@@ -442,8 +442,8 @@ public class CardModel : MonoBehaviour
                         ReplayMode.GetInstance().AddMoveCardIndex(Card);
                     }
 
-                    // The landing failed sound plays only when no fallback deck was found, whether
-                    // or not a card target was used.
+                    // Without a card target, the landing failed sound plays when no fallback deck
+                    // was found either.
                     if (isPlaySound == false)
                     {
                         gameWorld.GetDeckShape(Card.Deck).PlaySound(SoundType.NoLanding);
