@@ -117,18 +117,18 @@ public class UIManager : MonoBehaviour
 		}
 
 		//TimeAttack, Mission 모드에서는 JokerCard 교체시스템 없앰.
-		bool flag = (GameMgr.self.gameType == GameType.TimeAttack || GameMgr.self.gameType == GameType.Mission) ? false : true;
+		bool showJokerBtn = (GameMgr.self.gameType == GameType.TimeAttack || GameMgr.self.gameType == GameType.Mission) ? false : true;
 
 		
-		NGUITools.SetActive(this.mainUI.JokerCardUseBtn.gameObject, flag);
+		NGUITools.SetActive(this.mainUI.JokerCardUseBtn.gameObject, showJokerBtn);
 		NewGame();
 	}
 
 	public void OnRetryGame()
 	{
 		//TimeAttack 모드에서는 JokerCard 교체시스템 없앰.
-		bool flag = (GameMgr.self.gameType == GameType.TimeAttack) ? false : true;
-		NGUITools.SetActive(this.mainUI.JokerCardUseBtn.gameObject, flag);
+		bool showJokerBtn = (GameMgr.self.gameType == GameType.TimeAttack) ? false : true;
+		NGUITools.SetActive(this.mainUI.JokerCardUseBtn.gameObject, showJokerBtn);
 		RetryGame();
 	}
 	//////////////////
