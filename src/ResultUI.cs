@@ -1192,19 +1192,19 @@ public class ResultUI : MonoBehaviour
         if (this.gameScore == Score.self.GetScore())
         {
             int level = ExpManager.GetInstance().GetLevel();
-            int tempIndex;
+            int matchDataIndex;
 
             if (GameMgr.self.gameSubType == GameSubType.Match)
             {
                 // Matches send the opponent data index; everything else sends 0.
-                tempIndex = ReplayMode.GetInstance().MatchDataIndex;
+                matchDataIndex = ReplayMode.GetInstance().MatchDataIndex;
             }
             else
             {
-                tempIndex = 0;
+                matchDataIndex = 0;
             }
 
-            RankManager.GetInstance().PutRequestPlayerScore(rankType, this.gameScore, rankRegName, level, addExp, isLevelUp, turn, tempIndex);
+            RankManager.GetInstance().PutRequestPlayerScore(rankType, this.gameScore, rankRegName, level, addExp, isLevelUp, turn, matchDataIndex);
             RankManager.GetInstance().RequestReplaySave(rankType, this.gameScore);
 
             PlayerPrefs.SetInt("App_Recommend", PlayerPrefs.GetInt("App_Recommend") + 1);
