@@ -1179,12 +1179,12 @@ public class ResultUI : MonoBehaviour
 
         RankType rankType = RankType.HighScore;
 
-        int turn = gameWorld.uiManager.GetTurn();
+        int turnOrTime = gameWorld.uiManager.GetTurn();
 
         if (GameMgr.self.gameType == GameType.TimeAttack)
         {
             rankType = RankType.TimeAttack;
-            turn = gameWorld.timeUI.GetGameTime();
+            turnOrTime = gameWorld.timeUI.GetGameTime();
         }
 
         // Submission happens only when the displayed total matches Score's own total. Any mismatch
@@ -1204,7 +1204,7 @@ public class ResultUI : MonoBehaviour
                 matchDataIndex = 0;
             }
 
-            RankManager.GetInstance().PutRequestPlayerScore(rankType, this.gameScore, rankRegName, level, addExp, isLevelUp, turn, matchDataIndex);
+            RankManager.GetInstance().PutRequestPlayerScore(rankType, this.gameScore, rankRegName, level, addExp, isLevelUp, turnOrTime, matchDataIndex);
             RankManager.GetInstance().RequestReplaySave(rankType, this.gameScore);
 
             PlayerPrefs.SetInt("App_Recommend", PlayerPrefs.GetInt("App_Recommend") + 1);
