@@ -190,21 +190,21 @@ public class Score : MonoBehaviour
 
         // The absolute value picks the display, so -1500 uses the same size as 1500. Below 100, no
         // pop-up is shown.
-        int testIntScore = Math.Abs(score);
+        int absScore = Math.Abs(score);
 
-        if (testIntScore >= 1000 && multiply > 1)
+        if (absScore >= 1000 && multiply > 1)
         {
             PlayScoreObject_7(score, multiply, pos);
         }
-        else if (testIntScore >= 1000)
+        else if (absScore >= 1000)
         {
             PlayScoreObject_5(score, pos);
         }
-        else if (testIntScore >= 100 && multiply > 1)
+        else if (absScore >= 100 && multiply > 1)
         {
             PlayScoreObject_6(score, multiply, pos);
         }
-        else if (testIntScore >= 100)
+        else if (absScore >= 100)
         {
             PlayScoreObject_4(score, pos);
         }

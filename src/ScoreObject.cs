@@ -26,14 +26,14 @@ public class ScoreObject : MonoBehaviour {
     {
         //계산, 10씩 나누면서 현재 값이 몇자리 숫자인지 알아낸다.
         //역으로 뒤에서부터 텍스쳐 오프셋을 준다.
-        int testIntScore = Math.Abs(score);
+        int absScore = Math.Abs(score);
 
         // Fills every digit slot, leading zeros included, and drops digits that don't fit. With
         // scoreSize 6, 250 shows as 00250.
         for (int i = scoreSize - 1; i > 0; --i)
         {
-            scoreDigitList[i] = testIntScore % 10;
-            testIntScore = testIntScore / 10;
+            scoreDigitList[i] = absScore % 10;
+            absScore = absScore / 10;
 
             int scoreTypeNum = scoreDigitList[i];
 

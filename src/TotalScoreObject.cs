@@ -30,10 +30,10 @@ public class TotalScoreObject : MonoBehaviour
         // slots 4..6 get 0, 4 and 2.
         int scoreDigitNum = score.ToString().Length;
 
-        int testIntScore = Math.Abs(score);
+        int absScore = Math.Abs(score);
 
-        if (testIntScore >= MaxScore)
-            testIntScore = MaxScore; // 최대 점수
+        if (absScore >= MaxScore)
+            absScore = MaxScore; // 최대 점수
 
         int scoreArrLength = (scoreSize - 1);
 
@@ -41,8 +41,8 @@ public class TotalScoreObject : MonoBehaviour
         {
             if (scoreArrLength - scoreDigitNum < i)
             {
-                scoreDigitList[i] = testIntScore % 10;
-                testIntScore = testIntScore / 10;
+                scoreDigitList[i] = absScore % 10;
+                absScore = absScore / 10;
 
                 int scoreTypeNum = scoreDigitList[i];
 
