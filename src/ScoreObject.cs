@@ -35,12 +35,12 @@ public class ScoreObject : MonoBehaviour {
             scoreDigitList[i] = absScore % 10;
             absScore = absScore / 10;
 
-            int scoreTypeNum = scoreDigitList[i];
+            int digitCell = scoreDigitList[i];
 
             // Zero is the tenth cell of the strip. So 0 maps to 0.83 and 7 to 0.581.
-            if (scoreDigitList[i] == 0) scoreTypeNum = 10;
+            if (scoreDigitList[i] == 0) digitCell = 10;
 
-            textureOffset.x = 0.083f * scoreTypeNum;
+            textureOffset.x = 0.083f * digitCell;
 
             childObjList[i].renderer.materials[0].SetTextureOffset("_MainTex", textureOffset);
             childObjList[i].renderer.enabled = true;

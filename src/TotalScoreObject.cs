@@ -44,12 +44,12 @@ public class TotalScoreObject : MonoBehaviour
                 scoreDigitList[i] = absScore % 10;
                 absScore = absScore / 10;
 
-                int scoreTypeNum = scoreDigitList[i];
+                int digitCell = scoreDigitList[i];
 
                 // Zero is cell 10, so y = 1 - 0.0909 * n. That gives 0.7273 for 3 and 0.091 for 0.
-                if (scoreDigitList[i] == 0) scoreTypeNum = 10;
+                if (scoreDigitList[i] == 0) digitCell = 10;
 
-                textureOffset.y = 1.0f - (0.0909f * scoreTypeNum);
+                textureOffset.y = 1.0f - (0.0909f * digitCell);
                 childObjList[i].renderer.enabled = true; 
                 childObjList[i].renderer.materials[0].SetTextureOffset("_MainTex", textureOffset);
             }
