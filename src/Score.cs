@@ -56,10 +56,8 @@ public class Score : MonoBehaviour
     /// </summary>
     public void InitScore()
     {
-        int newScore = 0;
-
         scoreValue = null;
-        scoreValue = new SecureValue("SL_Score_Key", newScore);
+        scoreValue = new SecureValue("SL_Score_Key", 0);
 
         totalScoreScript.PlayTotalScore(GetScore());
     }
@@ -80,9 +78,8 @@ public class Score : MonoBehaviour
         InitScoreObject(scoreObjectUI_6, ref scoreObject_6_Pool);
         InitScoreObject(scoreObjectUI_4, ref scoreObject_4_Pool);
 
-        int newScore = 0;
         scoreValue = null;
-        scoreValue = new SecureValue("SL_Score_Key", newScore);
+        scoreValue = new SecureValue("SL_Score_Key", 0);
     }
 
     void InitScoreObject(GameObject objPrefab, ref CGameObjectPool<GameObject> objPool)
