@@ -71,7 +71,7 @@ public class MissionManager : MonoBehaviour
         // always refers to the first one.
         if (Instance == null)
         {
-            Instance = (MissionManager)this;
+            Instance = this;
             DontDestroyOnLoad(gameObject);
 
             //초기화
