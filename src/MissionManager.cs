@@ -26,12 +26,12 @@ public class MissionManager : MonoBehaviour
     /// Indexed by (int)MissionRule, so its length must stay above the largest rule value used in
     /// GetMissionExplainText.
     /// </summary>
-    public string[] ruleExplainStr = new string[7];
+    public string[] ruleExplainStr = new string[(int)MissionRule.COUNT];
     /// <summary>
     /// Indices 0, 1 and 2 are used by the main goal for turn, score and time; the bonus goals index
     /// it by (int)SubMissionRule.
     /// </summary>
-    public string[] subRuleExplainStr = new string[5];
+    public string[] subRuleExplainStr = new string[(int)SubMissionRule.COUNT];
 
     private int MaxLevel = 40;
 
