@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class SoundManager : MonoBehaviour 
 {
     public AudioClip[] audioClip = new AudioClip[(int)SoundType.SoundCount];
-    public AudioClip[] musicClip = new AudioClip[4];
+    public AudioClip[] musicClip = new AudioClip[(int)MusicType.MusicCount];
     /// <summary>
     /// MusicCount means no music is playing. StopMusic resets to it so the next PlayMusic starts
     /// even the same track.
