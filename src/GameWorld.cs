@@ -1224,7 +1224,7 @@ public class GameWorld : MonoBehaviour {
                 timeBonus += minTurn * 10000;
             }
         } else if(GameMgr.self.gameType == GameType.Mission) {
-            bool success = MissionManager.Instance.EnableMissionFail(Score.self.GetScore(), uiManager.GetTurn(), timeUI.GetGameTime());
+            bool success = MissionManager.Instance.EnableMissionSuccess(Score.self.GetScore(), uiManager.GetTurn(), timeUI.GetGameTime());
             int medal = MissionManager.Instance.EnableSubMission(Score.self.GetScore(), uiManager.GetTurn(), timeUI.GetGameTime());
             uiManager.MissionResultEvent(success, medal, Score.self.GetScore());
             return;

@@ -519,10 +519,10 @@ public class MissionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the name, this returns true when every check passes for the main rule. With no
+    /// Returns true when every check passes for the main rule. With no
     /// mission loaded it returns false.
     /// </summary>
-    public bool EnableMissionFail(int score, int turn, int time)
+    public bool EnableMissionSuccess(int score, int turn, int time)
     {
         if (mission == null)
         {

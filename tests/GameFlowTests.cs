@@ -148,7 +148,7 @@ public class GameFlowTests
         Mission mission = MissionManager.Instance.Mission;
         mission.suitMatch = mission.twoStarsuitMatch = mission.threeStarsuitMatch = new[] { true, true, true, true };
         mission.twoStarRule = mission.threeStarRule = SubMissionRule.MATCH_SUIT;
-        Assert.False(MissionManager.Instance.EnableMissionFail(0, 0, 0));
+        Assert.False(MissionManager.Instance.EnableMissionSuccess(0, 0, 0));
         Assert.Equal(0, MissionManager.Instance.EnableSubMission(0, 0, 0));
 
         // Spades and clubs make colour builds; only hearts make a suit build.
