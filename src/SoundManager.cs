@@ -47,27 +47,27 @@ public class SoundManager : MonoBehaviour
 
     public void PlayAudioClip(SoundType type)
     {
-        float tempVolume = 1.0f;
+        float soundVolume = 1.0f;
 
         // The sound volume defaults to 1 when no preference is saved.
         if (PlayerPrefs.HasKey("SoundVolume"))
-            tempVolume = PlayerPrefs.GetFloat("SoundVolume");
+            soundVolume = PlayerPrefs.GetFloat("SoundVolume");
 
-        Play(audioClip[(int)type], tempVolume);
+        Play(audioClip[(int)type], soundVolume);
     }
 
     public void PlayAudioClipLoop(SoundType type)
     {
-        float tempVolume = 1.0f;
+        float soundVolume = 1.0f;
 
         if (PlayerPrefs.HasKey("SoundVolume"))
-            tempVolume = PlayerPrefs.GetFloat("SoundVolume");
+            soundVolume = PlayerPrefs.GetFloat("SoundVolume");
 
         // Loops are matched by the object name "Audio: " plus the clip name. A clip that is
         // already looping is not started twice.
         if (!FindAudioClipLoop(type))
         {
-            PlayLoop(audioClip[(int)type], tempVolume);
+            PlayLoop(audioClip[(int)type], soundVolume);
         }
     }
 
@@ -216,14 +216,14 @@ public class SoundManager : MonoBehaviour
     IEnumerator PlayAudioByQueue()
     {
         // The volume is read once per run, so changes apply from the next run on.
-        float tempVolume = 1.0f;
+        float soundVolume = 1.0f;
 
         if (PlayerPrefs.HasKey("SoundVolume"))
-            tempVolume = PlayerPrefs.GetFloat("SoundVolume");
+            soundVolume = PlayerPrefs.GetFloat("SoundVolume");
 
             while (SoundQueue.Count > 0)
             {
-                Play(audioClip[(int)SoundQueue[0]], tempVolume);
+                Play(audioClip[(int)SoundQueue[0]], soundVolume);
                 yield return new WaitForSeconds(audioClip[(int)SoundQueue[0]].length);
                 // The entry is removed only after its clip's length has passed, so sounds added
                 // meanwhile are played by the same loop.
