@@ -10,11 +10,11 @@ public class BackGroundUI : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Start only shows the badge. Hiding it at zero is left to InitMailInfoCount or CloseUI.
-		int medalReqListCount = ConnectionInfo.GetInstance().userInfo.medalReqList.Count;
-        medalReqListCount += ConnectionInfo.GetInstance().userInfo.medalReceiveList.Count;
-        if (medalReqListCount > 0) {
+		int mailCount = ConnectionInfo.GetInstance().userInfo.medalReqList.Count;
+        mailCount += ConnectionInfo.GetInstance().userInfo.medalReceiveList.Count;
+        if (mailCount > 0) {
             NGUITools.SetActive(mailInfoCount.gameObject, true);
-            mailInfoCount.InitInfoCount(medalReqListCount);
+            mailInfoCount.InitInfoCount(mailCount);
         }
 	}
 	
@@ -23,11 +23,11 @@ public class BackGroundUI : MonoBehaviour {
 	}
 	
 	public void  InitMailInfoCount() {
-		int medalReqListCount = ConnectionInfo.GetInstance().userInfo.medalReqList.Count;
-        medalReqListCount += ConnectionInfo.GetInstance().userInfo.medalReceiveList.Count;
-        if (medalReqListCount > 0) {
+		int mailCount = ConnectionInfo.GetInstance().userInfo.medalReqList.Count;
+        mailCount += ConnectionInfo.GetInstance().userInfo.medalReceiveList.Count;
+        if (mailCount > 0) {
             NGUITools.SetActive(mailInfoCount.gameObject, true);
-            mailInfoCount.InitInfoCount(medalReqListCount);
+            mailInfoCount.InitInfoCount(mailCount);
         }
         else {
 			NGUITools.SetActive(mailInfoCount.gameObject, false);
