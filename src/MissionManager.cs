@@ -232,11 +232,11 @@ public class MissionManager : MonoBehaviour
                 break;
 
             case MissionRule.TURN:
-                sb.AppendFormat(subRuleExplainStr[0], "메인", targetCount);
+                sb.AppendFormat(subRuleExplainStr[(int)SubMissionRule.TURN], "메인", targetCount);
                 break;
 
             case MissionRule.SCORE:
-                sb.AppendFormat(subRuleExplainStr[1], "메인", targetCount);
+                sb.AppendFormat(subRuleExplainStr[(int)SubMissionRule.SCORE], "메인", targetCount);
                 break;
 
             case MissionRule.MATCH_COLOR:
@@ -308,7 +308,7 @@ public class MissionManager : MonoBehaviour
                 break;
 
             case MissionRule.TIME:
-                sb.AppendFormat(subRuleExplainStr[2], "메인", targetCount / 60, targetCount % 60);
+                sb.AppendFormat(subRuleExplainStr[(int)SubMissionRule.TIME], "메인", targetCount / 60, targetCount % 60);
                 break;
 
             default:
