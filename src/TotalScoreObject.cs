@@ -35,11 +35,11 @@ public class TotalScoreObject : MonoBehaviour
         if (absScore >= MaxScore)
             absScore = MaxScore; // 최대 점수
 
-        int scoreArrLength = (scoreSize - 1);
+        int lastSlot = (scoreSize - 1);
 
-        for (int i = scoreArrLength; i >= 0; --i)
+        for (int i = lastSlot; i >= 0; --i)
         {
-            if (scoreArrLength - scoreDigitNum < i)
+            if (lastSlot - scoreDigitNum < i)
             {
                 scoreDigitList[i] = absScore % 10;
                 absScore = absScore / 10;
