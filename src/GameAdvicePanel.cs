@@ -9,7 +9,7 @@ public class GameAdvicePanel : MonoBehaviour
 	{
 		type = errorType;
 		
-		// An empty message falls back to the default text for the error type, which also sets the
+		// An empty message falls back to the default text for the error type, which is also the
 		// table index.
 		if(errorMsg.Length == 0)
 			errorDescLabel.text = ErrorTextCls.errorText[(int)errorType];
