@@ -100,8 +100,10 @@ public class TableTests
     public void ReleasedCardGlidesBackOverItsWholeTime()
     {
         Play.Start("game highscore");
-        // 5C may be dragged; 9H, under a card that doesn't go on it, only wobbles.
+        // 5C may be dragged; 9H, under a card that doesn't go on it, only wobbles. The column
+        // beside it takes no 5C, so the card moved over it drops nowhere.
         Play.Column(0, "9H", "5C");
+        Play.Column(1, "(KS)", "QD");
         foreach (string name in new[] { "5C", "9H" })
         {
             Transform card = Play.World.GetCardShape(Play.Find(name)).transform;
